@@ -3,11 +3,8 @@ using System.Collections;
 using System.Collections.Generic; 
 using UnityEngine; 
 using UnityEngine.UI;
-using MiniJSON; 
 using System.Linq; 
-using DuploTask;
 using CodeStage.AntiCheat.Detectors;
-using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using Terrax;
 
@@ -1327,7 +1324,7 @@ namespace Zalritor {
         }
 
         ///-----------------------------------------TIME-----------------------
-        public static string getClockTxt(float secs, bool showMillisecs)
+        public static string getClockTxt(float secs, bool showMillisecs = false)
         {
             float timeF = secs;
             int millisecins = 0;

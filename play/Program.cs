@@ -1,0 +1,116 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Play
+{
+	/// <summary>
+	/// The start: does the Unity player's part. Loads the scene named by the argument (default
+	/// Splash), runs frames at 60 a second with the fixed step of 0.02 s, and reads commands from
+	/// stdin, one a line.
+	/// </summary>
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string scene = args.Length > 0 ? args[0] : "Splash";
+			PlayerPrefs.UseFile(Path.Combine(Environment.CurrentDirectory, "zalritor.prefs"));
+			Scenes.Register();
+			Engine.LoadScene(scene);
+			Engine.Frame();
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				if (line.Trim() == "quit") break;
+				try { Run(line, Console.Out); }
+				catch (Exception e) { Console.WriteLine("? " + e.Message); }
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// wait S | hold KEY S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | click OBJECT | screen
+		/// </summary>
+		public static void Run(string line, TextWriter output)
+		{
+			string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0 || w[0].StartsWith("#")) return;
+			switch (w[0])
+			{
+				case "wait":
+					Engine.Run(F(w[1]));
+					break;
+				case "hold":
+					{
+						KeyCode k = Input.ToKeyCode(string.Join(" ", w.Skip(1).Take(w.Length - 2)));
+						Input.SetKey(k, true);
+						Engine.Run(F(w[w.Length - 1]));
+						Input.SetKey(k, false);
+						Engine.Frame();
+						break;
+					}
+				case "press":
+					{
+						KeyCode k = Input.ToKeyCode(string.Join(" ", w.Skip(1)));
+						Input.SetKey(k, true);
+						Engine.Frame();
+						Input.SetKey(k, false);
+						Engine.Frame();
+						break;
+					}
+				case "mouse":
+					Input.SetMousePosition(new Vector3(F(w[1]), F(w[2]), 0));
+					Engine.Frame();
+					break;
+				case "scroll":
+					Input.SetScroll(F(w[1]));
+					Engine.Frame();
+					break;
+				case "type":
+					{
+						InputField f = Find(w[1]).GetComponent<InputField>() ?? throw new ArgumentException(w[1] + " is not an InputField");
+						f.isFocused = true;
+						f.text = string.Join(" ", w.Skip(2));
+						Engine.Frame();
+						f.isFocused = false;
+						f.onEndEdit.Invoke(f.text);
+						Engine.Frame();
+						break;
+					}
+				case "click":
+					Click(Find(string.Join(" ", w.Skip(1))));
+					Engine.Frame();
+					break;
+				case "screen":
+					ScreenPrint.Print(output);
+					break;
+				default:
+					throw new ArgumentException("unknown command: " + w[0]);
+			}
+		}
+
+		static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+		static GameObject Find(string name) =>
+			Engine.AllSceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy)
+			?? throw new ArgumentException("no active object named " + name);
+
+		/// <summary>A Button's onClick (and the object's other click handlers), or else OnMouseDown/OnMouseUp as on a 3D object.</summary>
+		public static void Click(GameObject g)
+		{
+			var handlers = g.GetComponents<IPointerClickHandler>();
+			if (handlers.Length > 0)
+			{
+				foreach (IPointerClickHandler h in handlers) h.OnPointerClick(new PointerEventData(EventSystem.current));
+				return;
+			}
+			g.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			g.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+			g.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zalritor
+{
+    public class CanvasDefend : CanvasGame
+    {
+        public void newBucks(int bucks, int delta)
+        {
+        }
+    }
+}

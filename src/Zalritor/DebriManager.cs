@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zalritor
+{
+    public class DebriManager : MonoBehaviour
+    {
+        public void createSkidChunk(Vector3 pos, float size, Vector3 vel)
+        {
+        }
+    }
+}

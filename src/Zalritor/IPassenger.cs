@@ -1,0 +1,9 @@
+
+
+namespace Zalritor
+{
+    public interface IPassenger
+    {
+        void jumpOutOfHoldZone(bool b);
+    }
+}

@@ -1,0 +1,12 @@
+
+
+namespace Zalritor
+{
+    public class Infotag
+    {
+        public string teamName = "";
+        public string nickname = "";
+        public bool isClient;
+        public bool showFlag;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zalritor
+{
+    public class NavMeshController : MonoBehaviour
+    {
+        public void placeOnNearestNavMeshPoint()
+        {
+        }
+    }
+}

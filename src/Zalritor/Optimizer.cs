@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zalritor
+{
+    public class Optimizer : MonoBehaviour
+    {
+        public void startOptimizer(GameObject terrain)
+        {
+        }
+    }
+}

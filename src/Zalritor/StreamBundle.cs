@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zalritor
+{
+    public class StreamBundle : MonoBehaviour
+    {
+        public void kill()
+        {
+        }
+    }
+}

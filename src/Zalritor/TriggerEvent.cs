@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Zalritor
+{
+    public class TriggerEvent : MonoBehaviour
+    {
+        [HideInInspector]
+        public Collider otherCol;
+    }
+}
