@@ -25,9 +25,11 @@ namespace Play
 				Player = B.Obj("Player", null, null, typeof(PhotonView), typeof(Player), typeof(mgNetPlayer));
 				Resources.Register(Player.name, Player);
 
-				Cars = new[] { Car("Car", 1) };
-				ReqLevelCars = new int[Cars.Length];
-				ReqRankCars = new int[Cars.Length];
+				// car numbers are 1-based: 1 car, 2 soldier, 3 boat, 4 jet
+				GameObject[] vehicles = Vehicles();
+				Cars = new[] { vehicles[0], Soldier(), vehicles[1], vehicles[2] };
+				ReqLevelCars = new[] { 0, 0, 1, 3 };
+				ReqRankCars = new[] { 0, 0, 0, 10 };
 
 				FlagIconRed = B.UI("FlagIconRed", null);
 				FlagIconRed.AddComponent<Image>().sprite = B.Sprite("flag-red-icon");
@@ -41,31 +43,6 @@ namespace Play
 
 				Resources.Register("Cursor-Hover", B.Tex("Cursor-Hover"));
 			}
-		}
-
-		/// <summary>A car: body, four wheels, the entry sphere, the network sphere and the health bar.</summary>
-		static GameObject Car(string name, int typeNum)
-		{
-			GameObject car = B.Obj(name);
-			Rigidbody rb = car.AddComponent<Rigidbody>();
-			rb.mass = 1000;
-			car.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4);
-			B.Obj("CenterOfMass", car.transform, new Vector3(0, -0.3f, 0));
-			foreach (var w in new[] { new Vector3(-1, -0.3f, 1.4f), new Vector3(1, -0.3f, 1.4f), new Vector3(-1, -0.3f, -1.4f), new Vector3(1, -0.3f, -1.4f) })
-			{
-				GameObject wheel = B.Obj("Wheel", car.transform, w);
-				wheel.AddComponent<SuperWheel>().wheelCol = wheel.AddComponent<WheelCollider>();
-			}
-			B.Sphere("EntrySphere", car.transform, Vector3.zero, 4f, true);
-			GameObject health = B.Obj("HealthBar", car.transform, new Vector3(0, 3, 0), typeof(MeshRenderer));
-			B.Obj("HealthGreen", health.transform, null, typeof(MeshRenderer));
-			mgCar c = car.AddComponent<mgCar>();
-			c.typeNum = typeNum;
-			c.netSphereCol = B.Sphere("NetSphere", car.transform, Vector3.zero, 1.5f, true).GetComponent<Collider>();
-			car.AddComponent<CarSound>();
-			car.AddComponent<NetCar>();
-			car.AddComponent<CarCam>().enabled = false;
-			return car;
 		}
 	}
 }

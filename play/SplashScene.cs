@@ -1,0 +1,37 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Zalritor;
+
+namespace Play
+{
+	public static partial class Scenes
+	{
+		// ---------------- Splash: login panel and lobby ----------------
+		static void Splash()
+		{
+			Game game = Core(false);
+			phpLogin login = game.gameObject.AddComponent<phpLogin>();
+			CrazyAds ads = game.gameObject.AddComponent<CrazyAds>();
+
+			GameObject canvas = B.UI("Canvas", null);
+			GameObject panel = B.Panel("LoginPanel", canvas.transform);
+			LoginPanel lp = panel.AddComponent<LoginPanel>();
+			lp.txtInfo = B.Text("txtInfo", panel.transform);
+			lp.inputLogin = B.Input("inputLogin", panel.transform);
+			lp.inputPass = B.Input("inputPass", panel.transform);
+			lp.inputNickname = B.Input("inputNickname", panel.transform);
+			lp.lockFormsObj = B.Panel("lockFormsPanel", panel.transform, false);
+			B.Button("btnLogin", panel.transform, () => login.startLogin(), "Login");
+			B.Button("btnGuest", panel.transform, () => login.playAsGuest(), "Play as Guest");
+			B.Button("btnNewAccount", panel.transform, () => lp.SetMode(LoginPanel.LoginPanelMode.NewAccount), "New Account");
+			B.Button("btnHaveAccount", panel.transform, () => lp.SetMode(LoginPanel.LoginPanelMode.Login), "I have an account");
+
+			SplashUI ui = canvas.AddComponent<SplashUI>();
+			GameObject lobby = B.Panel("LobbyPanel", canvas.transform, false);
+			B.Button("btnStart", lobby.transform, () => ads.loadChosenMap(), "Start");
+			B.Button("btnGarage", lobby.transform, () => MainMenu.s.loadLevel("Garage"), "Garage");
+			B.Button("btnLogout", lobby.transform, () => phpLogin.logout(), "Logout");
+		}
+	}
+}
