@@ -26,6 +26,7 @@ namespace Play
 			ArenaVehicles(game);
 			ArenaSoldierProps(game);
 			Hud();
+			ArenaBehaviours(game);
 		}
 
 		/// <summary>The ground, spawn points, the two bases with their triggers and fireworks, the flags.</summary>
