@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Zalritor;
@@ -9,6 +10,49 @@ namespace Play
 		/// <summary>The map's scene behaviours (fire, billboards...) and the options the HUD offers.</summary>
 		static void ArenaBehaviours(Game game)
 		{
+			game.snd_music = B.Clip("Music", 120);
+			game.snd_ambient = B.Clip("Ambient", 60);
+			Game.fullscreenBtnEnabled = true;
+
+			// a campfire by the red base: flickering flames with their crackle, and its light
+			GameObject fire = B.Obj("Campfire", null, new Vector3(12, 0, -130));
+			GameObject flames = B.Obj("Flames", fire.transform, Vector3.zero, typeof(ParticleSystem), typeof(AudioSource));
+			flames.GetComponent<ParticleSystem>().startColor = new Color(1, 0.5f, 0.1f, 0.4f);
+			AudioSource crackle = flames.GetComponent<AudioSource>();
+			crackle.clip = B.Clip("FireCrackle", 4);
+			crackle.loop = true;
+			crackle.Play();
+			flames.AddComponent<FireAudio>();
+			ParticleHelper flame = flames.AddComponent<ParticleHelper>();
+			flame.varyAlpha = flame.varyEmission = true;
+			GameObject glow = B.Obj("FireLight", fire.transform, new Vector3(0, 1, 0), typeof(Light));
+			ParticleHelper light = glow.AddComponent<ParticleHelper>();
+			light.varyIntensity = light.varyRange = true;
+			fire.AddComponent<Fire>().particles = new System.Collections.Generic.List<ParticleHelper> { flame, light };
+
+			B.TextMesh("Billboard", null, new Vector3(0, 8, 40), "Zalritor Arena").gameObject.AddComponent<BillboardLaub>();
+			GameObject embers = B.Obj("Embers", null, null, typeof(ParticleSystem));
+			embers.AddComponent<EmitterPositionController>().PlayerOrCamera = Camera.main.transform;
+			GameObject vane = B.Obj("WindVane", null, new Vector3(-12, 3, -130));
+			vane.transform.localScale = new Vector3(2, 1, 1);
+			vane.AddComponent<TestTrans>().localDir = new Vector3(1, 0, 1);
+
+			GameObject sponsor = B.Box("SponsorLink", null, new Vector3(0, 6, -100), new Vector3(4, 1, 0.2f));
+			sponsor.AddComponent<MeshRenderer>();
+			sponsor.AddComponent(Type.GetType("Zalritor.BtnSponsorLink, Zalritor")).Set("btnTexture", B.Tex("Sponsor"));
+
+			Transform canvas = GameObject.Find("Canvas").transform;
+			foreach (Button b in canvas.GetComponentsInChildren<Button>(true)) b.gameObject.AddComponent<ButtonHover>();
+			GameObject options = B.Panel("OptionsPanel", canvas);
+			VolumeSlider("sliderMusic", options.transform, game.setMusicVol);
+			VolumeSlider("sliderSfx", options.transform, game.setSfxVol);
+		}
+
+		static void VolumeSlider(string name, Transform parent, UnityEngine.Events.UnityAction<float> onChange)
+		{
+			Slider s = B.UI(name, parent).AddComponent<Slider>();
+			s.value = 1;
+			s.onValueChanged.AddListener(onChange);
 		}
 	}
 }

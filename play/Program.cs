@@ -33,7 +33,7 @@ namespace Play
 		}
 
 		/// <summary>
-		/// wait S | hold KEY S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | click OBJECT | screen
+		/// wait S | hold KEY S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | screen
 		/// </summary>
 		public static void Run(string line, TextWriter output)
 		{
@@ -81,6 +81,10 @@ namespace Play
 						Engine.Frame();
 						break;
 					}
+				case "slide":
+					(Find(w[1]).GetComponent<Slider>() ?? throw new ArgumentException(w[1] + " is not a Slider")).value = F(w[2]);
+					Engine.Frame();
+					break;
 				case "click":
 					Click(Find(string.Join(" ", w.Skip(1))));
 					Engine.Frame();

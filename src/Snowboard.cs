@@ -49,14 +49,14 @@ public class Snowboard : MonoBehaviour {
 	private void Update(){
 		Vector2 mouseDelta = new Vector2 (Input.GetAxis("Mouse X"),Input.GetAxis("Mouse Y"));
 
-		if (Input.GetMouseButtonDown (1)) Cursor.lockState = CursorLockMode.Locked;
+		if (Input.GetMouseButton (1)) Cursor.lockState = CursorLockMode.Locked;
 		else Cursor.lockState=CursorLockMode.None;
 
 		if (Input.GetMouseButton (1)) {
 			float newZ = mouseDelta.x*Time.deltaTime*steerZ;
 			tf.Rotate(0,0,-newZ);
 
-			float newX = mouseDelta.y*Time.deltaTime*steerZ;
+			float newX = mouseDelta.y*Time.deltaTime*steerX;
 			tf.Rotate(-newX,0,0);
 
 

@@ -6,4 +6,9 @@ using UnityEngine;
 public class WaitForDestroy : MonoBehaviour
 {
 	public float lifeTime = 1f;
+
+	void Start()
+	{
+		Destroy(gameObject, lifeTime);
+	}
 }

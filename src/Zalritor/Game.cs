@@ -463,6 +463,15 @@ namespace Zalritor {
                     src_music.GetComponent<AudioSource>().Play();
                 }
             }
+            if (snd_ambient)
+            {
+                src_ambient = new GameObject("Ambient").AddComponent<AudioSource>();
+                src_ambient.transform.parent = transform;
+                src_ambient.clip = snd_ambient;
+                src_ambient.volume = sfxVol;
+                src_ambient.loop = true;
+                src_ambient.Play();
+            }
 
 
             // The number of non-map scenes before the first map depends on whether a garage scene
