@@ -1,0 +1,100 @@
+using System.IO;
+using Play;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Zalritor;
+using static Harness;
+
+/// <summary>The options and the HUD: volume, mute, Esc, cursor, full screen, FPS, hover, sponsor link, instructions.</summary>
+public class OptionsTests
+{
+	[Fact]
+	public void ButtonHoverShowsTheHoverCursorAndWhiteTextUntilExitOrClick()
+	{
+		Start("Splash");
+		Button btn = Find("btnLogin").GetComponent<Button>();
+		Text txt = Find("btnLogin-Text").GetComponent<Text>();
+		txt.color = Color.black;
+		ButtonHover hover = btn.gameObject.AddComponent<ButtonHover>();
+		Run(0.1f);
+		var e = new PointerEventData(EventSystem.current);
+
+		hover.OnPointerEnter(e);
+		Assert.Equal("Cursor-Hover", Cursor.current.name);
+		Assert.Equal(Color.white, txt.color);
+		Do("click btnLogin");
+		Assert.Null(Cursor.current);
+		Assert.Equal(Color.black, txt.color);
+
+		hover.cursorOffOnClick = false;
+		hover.OnPointerEnter(e);
+		Do("click btnLogin");
+		Assert.Equal("Cursor-Hover", Cursor.current.name);
+		hover.OnPointerExit(e);
+		Assert.Null(Cursor.current);
+		Assert.Equal(Color.black, txt.color);
+
+		btn.interactable = false;
+		hover.OnPointerEnter(e);
+		Assert.Null(Cursor.current);
+		Assert.Equal(Color.black, txt.color);
+	}
+
+	[Theory]
+	[InlineData("games.example", 2, "https://games.example")]
+	[InlineData("games.example", -1, null)]
+	[InlineData("", -1, "https://sponsor-site.example")]
+	public void SponsorLinkBrightensOnHoverAndOpensTheSponsorUnlessPastTheOffsetLevel(string sponsor, int offsetLevelNum, string url)
+	{
+		Start("Splash");
+		Run(0.1f);
+		GameData.s.settings.sponsor = sponsor;
+		Game.offsetLevelNum = offsetLevelNum;
+		GameObject link = B.Box("SponsorLink", null, Vector3.zero, Vector3.one);
+		Material mat = link.AddComponent<MeshRenderer>().material;
+		link.AddComponent(System.Type.GetType("Zalritor.BtnSponsorLink, Zalritor"));
+		Run(0.1f);
+		if (url == null)
+		{
+			Assert.Null(Find("SponsorLink"));
+			return;
+		}
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), mat.color);
+		link.SendMessage("OnMouseEnter");
+		Assert.Equal(Color.white, mat.color);
+		link.SendMessage("OnMouseExit");
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), mat.color);
+
+		var output = new StringWriter();
+		TextWriter stdout = System.Console.Out;
+		System.Console.SetOut(output);
+		try { Do("click SponsorLink"); }
+		finally { System.Console.SetOut(stdout); }
+		Assert.Contains("OpenURL: " + url, output.ToString());
+	}
+
+	[Theory]
+	[InlineData("w")]
+	[InlineData("s")]
+	[InlineData("left shift")]
+	[InlineData("mouse0")]
+	[InlineData("countdown")]
+	public void InstructionsPanelShrinksAwayOnTheCountdownADriveKeyOrAClick(string trigger)
+	{
+		Start("Splash");
+		GameObject panel = B.Panel("InstructionsPanel", null);
+		panel.AddComponent<InstructionsPanel>();
+		Do("press a");
+		Run(1);
+		Assert.True(panel.activeSelf);
+		if (trigger == "countdown") Game.s.gameState = GameState.Countdown;
+		else Do("press " + trigger);
+		Run(0.2f);
+		float scale = panel.transform.localScale.x;
+		Assert.True(scale > 0 && scale < 1, "scale " + scale);
+		Run(0.4f);
+		Assert.False(panel.activeSelf);
+	}
+}
