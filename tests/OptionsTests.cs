@@ -97,4 +97,35 @@ public class OptionsTests
 		Run(0.4f);
 		Assert.False(panel.activeSelf);
 	}
+
+	[Fact]
+	public void FpsAverageKeepsAOneSecondSampleForTwentySeconds()
+	{
+		Start("Splash");
+		Run(2.5f);
+		Assert.InRange(Game.s.fpsAvg, 59.5f, 60);
+		Game.s.displayFps = false; // a 3 s hitch: no frames counted, then one low sample
+		Run(3);
+		Game.s.displayFps = true;
+		Run(1);
+		Assert.InRange(Game.s.fpsAvg, 55, 58);
+		Run(18);
+		Assert.InRange(Game.s.fpsAvg, 55, 58);
+		Run(3);
+		Assert.InRange(Game.s.fpsAvg, 59.5f, 60);
+	}
+
+	[Theory]
+	[InlineData(0, 1920, 1080)]
+	[InlineData(1, 1280, 720)]
+	[InlineData(2, 1366, 768)]
+	public void FullScreenTakesTheSaved16by9ResolutionIndexPlusOneByDefaultTheLast(int saved, int width, int height)
+	{
+		Start();
+		if (saved > 0) PlayerPrefs.SetInt("ScreenResIndexPlusOne" + "Zalritor", saved);
+		Engine.LoadScene("Splash");
+		Game.s.applyPlayerPreferredScreenResolutionToFullScreen();
+		Assert.Equal((width, height, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
+		Assert.Equal(saved > 0 ? saved : 4, PlayerPrefs.GetInt("ScreenResIndexPlusOne" + "Zalritor"));
+	}
 }
