@@ -13,6 +13,7 @@ namespace Play
 			Game game = Core(false);
 			game.hasGarage = true;
 			B.Obj("carpos", null, new Vector3(0, 0, 0));
+			B.Obj("carpos4", null, new Vector3(0, 3, 0));
 			B.Box("Ground", null, new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200)).layer = LayerMask.NameToLayer("Ground");
 
 			GameObject canvas = B.UI("Canvas", null);

@@ -28,6 +28,7 @@ namespace Play
 				// car numbers are 1-based: 1 car, 2 soldier, 3 boat, 4 jet
 				GameObject[] vehicles = Vehicles();
 				Cars = new[] { vehicles[0], Soldier(), vehicles[1], vehicles[2] };
+				foreach (GameObject car in Cars) car.AddComponent<Cosmetic>().typeName = car.name;
 				ReqLevelCars = new[] { 0, 0, 1, 3 };
 				ReqRankCars = new[] { 0, 0, 0, 10 };
 

@@ -22,6 +22,8 @@ namespace Play
 				Text t = g.GetComponent<Text>();
 				if (t != null && t.enabled && t.text.Length > 0 && !(g.transform.parent != null && g.transform.parent.GetComponent<InputField>() != null))
 					o.WriteLine("text " + g.name + ": \"" + Flat(t.text) + "\"");
+				Image im = g.GetComponent<Image>();
+				if (im != null && im.enabled && im.sprite != null) o.WriteLine("image " + g.name + ": " + im.sprite.name);
 				TextMesh m = g.GetComponent<TextMesh>();
 				Renderer r = g.GetComponent<Renderer>();
 				if (m != null && m.text.Length > 0 && (r == null || r.enabled)) o.WriteLine("textmesh " + g.name + ": \"" + Flat(m.text) + "\"");

@@ -29,6 +29,14 @@ namespace Play
 
 			SplashUI ui = canvas.AddComponent<SplashUI>();
 			GameObject lobby = B.Panel("LobbyPanel", canvas.transform, false);
+			ui.lobbyPanel = lobby;
+			ui.txtNickname = B.Text("txtNickname", lobby.transform);
+			ui.txtLevel = B.Text("txtLevel", lobby.transform);
+			ui.txtXP = B.Text("txtXP", lobby.transform);
+			ui.txtBucks = B.Text("txtBucks", lobby.transform);
+			ui.txtRank = B.Text("txtRank", lobby.transform);
+			ui.txtMap = B.Text("txtMap", lobby.transform);
+			B.Button("btnMapArena", lobby.transform, () => ui.chooseMap(1), "Arena");
 			B.Button("btnStart", lobby.transform, () => ads.loadChosenMap(), "Start");
 			B.Button("btnGarage", lobby.transform, () => MainMenu.s.loadLevel("Garage"), "Garage");
 			B.Button("btnLogout", lobby.transform, () => phpLogin.logout(), "Logout");

@@ -1,10 +1,12 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Zalritor.UI
 {
     public class BuyMapsPanel : MonoBehaviour
     {
         public static BuyMapsPanel s;
+        public Text txtBucks;
 
         void Awake()
         {
@@ -13,6 +15,7 @@ namespace Zalritor.UI
 
         public void updateBucks()
         {
+            txtBucks.text = "$" + ClientData.s.Bucks.commas();
         }
     }
 }

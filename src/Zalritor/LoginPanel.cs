@@ -18,8 +18,15 @@ namespace Zalritor
             s = this;
         }
 
+        /// <summary>
+        /// Switches phpLogin's form between logging in and creating an account; the nickname is
+        /// only editable for a new account.
+        /// </summary>
         public void SetMode(LoginPanelMode mode)
         {
+            bool isNew = mode == LoginPanelMode.NewAccount;
+            phpLogin.s.guiMode = isNew ? "newAccount" : "login";
+            inputNickname.interactable = isNew;
         }
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Zalritor
 {
@@ -11,6 +12,7 @@ namespace Zalritor
         public static int pLevelReq;
         public static Color carColorChoice = Color.white;
         public static Color[] carColorChoices = { Color.white };
+        /// <summary>The garage car's name, set by its Cosmetic and shown in the garage.</summary>
         public string carName = "";
 
         void Awake()
@@ -18,8 +20,14 @@ namespace Zalritor
             s = this;
         }
 
+        void OnGUI()
+        {
+            if (carName.Length > 0) GUI.Label(new Rect(10, 10, 300, 30), carName);
+        }
+
         public void loadLevel(string levelName)
         {
+            SceneManager.LoadScene(levelName);
         }
     }
 }

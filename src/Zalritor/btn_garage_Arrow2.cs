@@ -69,7 +69,7 @@ namespace Zalritor {
 		}
 
 		void setPos() {
-			if (GameObject.Find("carpos"+garageCar)) {
+			if (garageCar.GetComponent<PlayerEntity>()) {
 				uniqueCarpos = GameObject.Find("carpos"+garageCar.GetComponent<PlayerEntity>().typeNum);
 				if (uniqueCarpos!=null) {
 					garageCar.transform.position = uniqueCarpos.transform.position;

@@ -472,10 +472,9 @@ namespace Zalritor
                                       }else{
                                           formPassword = "";
                                             formText = "PROBLEM!\nWe cannot find that Login.\nHave you created an account?";}}break;                 
-                // After the server creates an IP-based account, Login runs again as a normal login
-                // to fetch its data.
+                // After the server creates an IP-based account, Login runs again as a guest to
+                // fetch its data.
                 case "createdIPAccount" :   {guiMode = "login";
-                                                isGuest = false;
                                                 www.Dispose();
                                                 StartCoroutine(Login());
                                                 yield break;}
@@ -489,6 +488,7 @@ namespace Zalritor
                                        logged = true;
                                        isGuest = false;
                                        updateXPstats();
+                                       splashUI.showLobby();
                                        StartCoroutine(savePlayerCountryCode());}break; 
                 case "accountAlreadyExists" : {formText = "PROBLEM!\nThat Login ID already exists!\n(Please choose another)";}break;       
                 case "nicknameTaken"    : {formText = "PROBLEM!\nNickname \"" + formNickname +"\" already exists!\n(Please choose another)"; 

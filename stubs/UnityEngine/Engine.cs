@@ -78,8 +78,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject g in objects.ToArray()) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
-			objects.Clear(); behaviours.Clear(); running.Clear(); invokes.Clear(); toDestroy.Clear();
+			foreach (GameObject g in objects.Where(o => !o.isAsset).ToArray()) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
+			objects.RemoveAll(o => !o.isAsset); behaviours.Clear(); running.Clear(); invokes.Clear(); toDestroy.Clear();
 			exceptions.Clear();
 			pendingScene = null; pendingAwake = null; assetDepth = 0; fixedAccumulator = 0;
 			frame = 0; Time.frameTime = 0; Time.fixedTimeNow = 0; levelLoadTime = 0;
