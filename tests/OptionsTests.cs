@@ -128,4 +128,18 @@ public class OptionsTests
 		Assert.Equal((width, height, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
 		Assert.Equal(saved > 0 ? saved : 4, PlayerPrefs.GetInt("ScreenResIndexPlusOne" + "Zalritor"));
 	}
+
+	[Fact]
+	public void NetworkStatusHearsEveryLoginAndLogout()
+	{
+		LoginTests.Welcome();
+		var heard = new System.Collections.Generic.List<NetStatus>();
+		NetworkStatus.onStatusChange += heard.Add;
+		LoginTests.Submit("net", "pw", "Net");
+		LoginTests.UntilLobby();
+		Do("click btnLogout");
+		LoginTests.Submit("net", "pw");
+		LoginTests.UntilLobby();
+		Assert.Equal(new[] { NetStatus.Connected, NetStatus.NotConnected, NetStatus.Connected }, heard);
+	}
 }
