@@ -9,6 +9,6 @@ mkdir -p play-data
 dotnet stubs/PhpServer/bin/Debug/net10.0/PhpServer.dll 8093 play-data/accounts.json > play-data/phpserver.log 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
-until grep -q listening play-data/phpserver.log 2>/dev/null; do sleep 0.2; done
+until grep -q listening play-data/phpserver.log 2>/dev/null; do kill -0 $server 2>/dev/null || { cat play-data/phpserver.log; exit 1; }; sleep 0.2; done
 cd play-data
 dotnet ../play/bin/Debug/net10.0/Play.dll "$@"
