@@ -40,10 +40,12 @@ namespace Play
 				spawn.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -z));
 				GameObject bas = B.Obj("BaseTeam-" + team, null, new Vector3(0, 0, z));
 				B.Box("baseTrig-" + team, bas.transform, new Vector3(0, 2, 0), new Vector3(20, 6, 20), true);
-				B.Obj("Fireworks", bas.transform, new Vector3(0, 5, 0), typeof(FinishBox));
+				GameObject fireworks = B.Obj("Fireworks", bas.transform, new Vector3(0, 5, 0), typeof(FinishBox));
+				B.Obj("FireworksFX", fireworks.transform, null, typeof(ParticleSystem)).SetActive(false);
 				GameObject flag = B.Box("flag-" + team, null, new Vector3(0, 2, z), new Vector3(2, 4, 2), true);
 				flag.AddComponent<MeshRenderer>();
 				flag.AddComponent<Flag>().teamNameTxt = team;
+				flag.AddComponent(typeof(Flag).Assembly.GetType("Zalritor.Flagtag")).Set("icon", B.Tex("flag-" + team + "-icon"));
 			}
 		}
 
@@ -81,6 +83,7 @@ namespace Play
 			cg.tVersion = B.Text("tVersion", canvas.transform);
 			cg.tFPS = B.Text("tFPS", canvas.transform);
 			cg.tInfoCenter = B.Text("tInfoCenter", canvas.transform);
+			B.Button("btnLeave", canvas.transform, () => GameManager.s.LeaveRoom(), "Leave");
 			cg.chooseTeamPanel = B.Panel("ChooseTeamPanel", canvas.transform, false);
 			B.Button("btnRed", cg.chooseTeamPanel.transform, () => cg.chooseTeam("red"), "Red Team");
 			B.Button("btnBlue", cg.chooseTeamPanel.transform, () => cg.chooseTeam("blue"), "Blue Team");

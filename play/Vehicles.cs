@@ -33,7 +33,9 @@ namespace Play
 			c.netSphereCol = B.Sphere("NetSphere", car.transform, Vector3.zero, 1.5f, true).GetComponent<Collider>();
 			car.AddComponent<CarSound>();
 			car.AddComponent<NetCar>();
-			car.AddComponent<CarCam>().enabled = false;
+			CarCam cc = car.AddComponent<CarCam>();
+			cc.enabled = false;
+			cc.healthBar = B.Obj("CamHealthBar", car.transform, null, typeof(MeshRenderer));
 			return car;
 		}
 	}

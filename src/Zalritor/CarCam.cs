@@ -17,6 +17,10 @@ namespace Zalritor
 
         public void init()
         {
+            inited = true;
+            cam = Camera.main;
+            carTF = transform;
+            Game.s.cam = this;
         }
 
         public void startCam()

@@ -404,6 +404,8 @@ namespace Zalritor {
 			if (assignEntityChoiceByTeamChoice || (!g.hasGarage && Game.chosenCarNum == 0)) {
 				Game.chosenCarNum = (chooseTeamName == "blue") ? 1 : 2;
 			}
+			if (Game.chosenCarNum == 0)
+				Game.chosenCarNum = Mathf.Max (1, PlayerPrefs.GetInt ("CarChoiceNum"));
 			chooseTeamName = chooseTeamName.ToLower ();
 			print("startClient()  chooseTeamName="+chooseTeamName);
 			myProps = new Hashtable ();
@@ -1000,7 +1002,7 @@ namespace Zalritor {
 
 			int xpEarnedFromWinningTeam = 0;
 		
-			if (winningTeam.Length>0 && g.client.teamName == g.winningTeam) {
+			if (g.winningTeam.Length>0 && g.client.teamName == g.winningTeam) {
 				xpEarnedFromWinningTeam = g.client.getXPearned ();
 			}
 

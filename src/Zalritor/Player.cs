@@ -136,7 +136,7 @@ namespace Zalritor
         //====RUNTIME FUNCTIONS====
         public int getTeamPositionIndex(out int totalTeammates)
         {
-            int teammateNum = -1;
+            int teammateNum = 0;
             int playerTeamPosIndex = 0; //which place in the team order this player is in, in terms of highest to lowest rank
 
             //NOTE!!!  Must sort because list is *random* due to constantly adding/removing players!

@@ -6,6 +6,7 @@ namespace Zalritor
     {
         public void kill()
         {
+            Destroy(gameObject);
         }
     }
 }

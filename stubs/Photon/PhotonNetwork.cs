@@ -74,6 +74,14 @@ public class Room
 	/// <summary>Merges the properties in: a null value removes the key.</summary>
 	public void SetCustomProperties(Hashtable propertiesToSet) => PhotonNetwork.Merge(CustomProperties, propertiesToSet);
 
+	/// <summary>Host side (tests): a remote player already in the room, with these properties; it sends nothing.</summary>
+	public PhotonPlayer AddRemotePlayer(Hashtable props)
+	{
+		var p = new PhotonPlayer(players.Max(x => x.ID) + 1, false) { CustomProperties = Extensions.StringKeysOnly(props) };
+		players.Add(p);
+		return p;
+	}
+
 	public override string ToString() => "Room: '" + name + "' " + PlayerCount + "/" + (MaxPlayers > 0 ? MaxPlayers.ToString() : "any") + " players.";
 }
 
