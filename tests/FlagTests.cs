@@ -69,6 +69,20 @@ public class FlagTests
 		Assert.Equal(2, Game.s.teamRedFlags);
 	}
 
+	[Fact]
+	public void DyingWithTheFlagDropsItBackToItsStart()
+	{
+		Player client = MatchTests.JoinArena("red");
+		MoveTo(client.curEntity, "flag-blue");
+		Assert.Same(client.curEntity, Game.s.flagBlue.ownerPentity);
+		client.curEntity.addHealth(-100);
+		Assert.Null(client.curEntity.flagAttached);
+		Assert.Null(Game.s.flagBlue.ownerPentity);
+		Assert.True(client.killedHoldingFlag);
+		Assert.Equal(new Vector3(0, 2, 150), Game.s.flagBlue.transform.position);
+		Assert.Null(Game.s.flagBlue.transform.parent);
+	}
+
 	[Theory]
 	[InlineData(1, 0, 0, 0, 0, 5, "red", "Team RED Wins! (x2 XP)")]
 	[InlineData(0, 2, 3, 0, 0, 0, "blue", "Team BLUE Wins! (x2 XP)")]
