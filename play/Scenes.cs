@@ -19,10 +19,15 @@ namespace Play
 		public static ArenaMode ArenaArenaMode = ArenaMode.CaptureTheFlag;
 		public static bool ArenaSoccar = false;
 
-		/// <summary>The prefabs are made anew each time: the engine's reset destroys them.</summary>
+		static bool registered;
+
 		public static void Register()
 		{
-			Prefabs.Build();
+			if (!registered)
+			{
+				Prefabs.Build();
+				registered = true;
+			}
 			Engine.RegisterScene("Splash", 0, Splash);
 			Engine.RegisterScene("Garage", 1, Garage);
 			Engine.RegisterScene("Arena", 2, Arena);

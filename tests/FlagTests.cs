@@ -134,9 +134,11 @@ public class FlagTests
 		Game.s.gameManager.saveClientXP();
 		Assert.Equal(80, phpLogin.curXP);
 		Do("click btnLeave");
-		RunUntil(() => Engine.activeScene == "Splash", 5, "back to Splash");
-		Assert.Equal(80, phpLogin.curXP);
-		Assert.StartsWith(client.nickname + "~80~", MatchTests.PostLogin(new Dictionary<string, string> { ["formLogin"] = login, ["formPassword"] = "pw" }));
+		LoginTests.UntilLobby();
+		Do("click btnLogout");
+		LoginTests.Submit(login, "pw");
+		LoginTests.UntilLobby();
+		Assert.Equal(80, phpLogin.initXP);
 	}
 
 	[Fact]

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
@@ -11,28 +10,15 @@ public class MatchTests
 {
 	static int accounts;
 
-	/// <summary>The web service stand-in's answer to a login form.</summary>
-	public static string PostLogin(Dictionary<string, string> form)
-	{
-		using (var http = new HttpClient())
-			return http.PostAsync("http://127.0.0.1:" + Port + "/games/Zalritor/php/playerLogin.php", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-	}
-
-	/// <summary>A new account logged in through Splash, then the Arena loaded as the room's host, up to the room's creation.</summary>
+	/// <summary>A new account logged in through Splash, then the Arena started from the lobby, up to the room's creation.</summary>
 	public static string LoadArena()
 	{
-		Start("Splash");
+		LoginTests.Welcome();
 		string login = "match" + ++accounts;
-		Assert.Equal("createdAccount", PostLogin(new Dictionary<string, string> { ["formLogin"] = login, ["formPassword"] = "pw", ["formNickname"] = "Nick" + accounts, ["guiMode"] = "newAccount" }));
-		RunUntil(() => Text("txtInfo") == "Welcome to Zalritor Arena !", 5, "welcome text");
-		Do("type inputLogin " + login);
-		Do("type inputPass pw");
-		Do("click btnLogin");
-		RunUntil(() => phpLogin.logged, 10, "login");
-		MainMenu.chosenRoomName = "room";
-		MainMenu.pIsHost = true;
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Arena");
-		RunUntil(() => PhotonNetwork.room != null, 5, "room");
+		LoginTests.Submit(login, "pw", "Nick" + accounts);
+		LoginTests.UntilLobby();
+		Do("click btnStart");
+		RunUntil(() => PhotonNetwork.room != null, 10, "room");
 		return login;
 	}
 
