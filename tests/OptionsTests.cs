@@ -11,6 +11,57 @@ using static Harness;
 public class OptionsTests
 {
 	[Fact]
+	public void VolumeMuteEscFullScreenFpsAndVersionOnTheArenaHud()
+	{
+		MatchTests.JoinArena();
+		Assert.Equal("v1.0", Text("tVersion"));
+		Assert.Equal("60", Text("tFPS"));
+		Do("slide sliderMusic 0.3");
+		Do("slide sliderSfx 0.5");
+		Assert.Contains("audio Game: Music 0.30", Screen());
+		Assert.Contains("audio Ambient: Ambient 0.50", Screen());
+		Assert.Equal((0.3f, 0.5f), (PlayerPrefs.GetFloat("musicVol"), PlayerPrefs.GetFloat("sfxVol")));
+
+		Do("press m");
+		Assert.Contains("textmesh infoTxt(Clone): \"Audio Off\"", Screen());
+		Assert.Equal(0, AudioListener.volume);
+		Do("press m");
+		Assert.Contains("textmesh infoTxt(Clone): \"Audio On\"", Screen());
+		Assert.Equal(1, AudioListener.volume);
+
+		Assert.Contains("cursor: visible, lock None, Cursor-Reticle", Screen());
+		Do("press escape");
+		Assert.Contains("cursor: visible, lock None, system", Screen());
+
+		Do("click bFullscreen");
+		Assert.Contains("display: 1920x1080 full screen", Screen());
+		Run(1.1f);
+		Assert.Null(Find("bFullscreen"));
+
+		Assert.NotNull(Find("InstructionsPanel"));
+		Do("press w");
+		Run(0.6f);
+		Assert.Null(Find("InstructionsPanel"));
+	}
+
+	[Theory]
+	[InlineData(true, false, true, "cursor: visible, lock None, system", false)]
+	[InlineData(false, false, true, "cursor: visible, lock None, Cursor-Reticle", false)]
+	[InlineData(false, true, true, "cursor: hidden, lock Locked", true)]
+	[InlineData(false, true, false, "cursor: visible, lock None, system", false)]
+	public void CursorIsTheReticleLockedForASoldierOnFootOrTheDefault(bool asDefault, bool soldierOnFoot, bool hasReticle, string cursor, bool centeredReticle)
+	{
+		MatchTests.LoadArena();
+		Player client = new GameObject("client").AddComponent<Player>();
+		if (soldierOnFoot) client.soldier = new GameObject("soldier").AddComponent<mgSoldier>();
+		Game.s.client = client;
+		if (!hasReticle) Game.s.cursorReticle = null;
+		Game.setCursor(asDefault);
+		Assert.Contains(cursor, Screen());
+		Assert.Equal(centeredReticle, CanvasGame.s.centeredReticle.activeSelf);
+	}
+
+	[Fact]
 	public void ButtonHoverShowsTheHoverCursorAndWhiteTextUntilExitOrClick()
 	{
 		Start("Splash");
