@@ -40,6 +40,7 @@ namespace Play
 			cam.tag = "MainCamera";
 			B.TextMesh("infoTxt", cam.transform, new Vector3(0, 1, 5)).gameObject.SetActive(false);
 			B.TextMesh("infoTxtBottom", cam.transform, new Vector3(0, -1, 5)).gameObject.SetActive(false);
+			B.Obj("Gunventory-Client-List", cam.transform, new Vector3(0.3f, -0.3f, 0.6f));
 
 			GameObject go = B.Obj("Game");
 			GameData data = go.AddComponent<GameData>();

@@ -375,7 +375,7 @@ namespace Zalritor
             // Re-applies the aim position after other updates each frame while the right button is
             // held.
             if (!hasCamAimPos) return;
-            if (!player.isClient) return;
+            if (player == null || !player.isClient) return;
             if (Input.GetMouseButton(1))
             {
                 camTF.position = camAimPosTF.position;
@@ -447,6 +447,7 @@ namespace Zalritor
 
         protected override void FixedUpdate()
         {
+            if (player == null) return;
             // While dead the body is held still and the client camera detaches, backs off and
             // slowly rises over the ragdoll.
             if (!isAlive)

@@ -2,9 +2,18 @@ using UnityEngine;
 
 namespace Zalritor
 {
+    /// <summary>
+    /// Moves the soldier on foot: the local client by W/A/S/D, Shift, Space and C, a bot by Move.
+    /// Keeps the body standing on the ground and out of walls with its own raycasts.
+    /// </summary>
     public class mgThirdPersonCharacterSimple : MonoBehaviour
     {
         public CapsuleCollider bodyCol;
+        public float walkSpeed = 4f;
+        public float sprintCoef = 1.8f;
+        public float crouchCoef = 0.5f;
+        public float jumpSpeed = 8f;
+        public float stepHeight = 0.5f;
         [HideInInspector]
         public float capsuleColStartHeight;
         [HideInInspector]
@@ -21,5 +30,83 @@ namespace Zalritor
         public bool inputIsJumping;
         [HideInInspector]
         public bool inputIsCrouching;
+
+        mgSoldier soldier;
+        Rigidbody rb;
+        Transform tf;
+        Vector3 move;
+
+        void Awake()
+        {
+            soldier = GetComponent<mgSoldier>();
+            rb = GetComponent<Rigidbody>();
+            tf = transform;
+            capsuleColStartHeight = bodyCol.height;
+        }
+
+        /// <summary>A world-space move of length up to 1, as walking gives; a jump waits for the next physics step.</summary>
+        public void Move(Vector3 worldMove, bool crouch, bool jump)
+        {
+            move = Vector3.ClampMagnitude(worldMove.ClampY0(), 1f);
+            inputIsCrouching = crouch;
+            if (jump) inputIsJumping = true;
+        }
+
+        void Update()
+        {
+            Player player = soldier.player;
+            if (player == null || !player.isClient || player.isInCar) return;
+
+            bool typing = mgChat.s && mgChat.s.isFocused;
+            inputVertical = typing ? 0f : Input.GetAxis("Vertical");
+            inputSideways = typing ? 0f : Input.GetAxis("Horizontal");
+            inputIsSprinting = !typing && Input.GetKey(KeyCode.LeftShift);
+            Move(tf.forward * inputVertical + tf.right * inputSideways,
+                !typing && (Input.GetKey(KeyCode.C) || Input.GetKey(KeyCode.LeftControl)),
+                !typing && Input.GetKey(KeyCode.Space));
+        }
+
+        void FixedUpdate()
+        {
+            Player player = soldier.player;
+            if (player == null || rb.isKinematic || !soldier.isAlive) return;
+
+            rb.angularVelocity = Vector3.zero;
+            Vector3 vel = rb.velocity;
+
+            // Ground: a ray from step height down past this step's fall.
+            float reach = stepHeight + Mathf.Max(0.1f, -vel.y * Time.fixedDeltaTime);
+            RaycastHit hit;
+            bool ground = Physics.Raycast(tf.position + Vector3.up * stepHeight, Vector3.down, out hit, reach + 0.05f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
+            isGrounded = ground && vel.y <= 0.01f;
+            if (isGrounded && !soldier.onLadder)
+            {
+                tf.position = tf.position.newY(tf.position.y + stepHeight - hit.distance);
+                vel.y = 0f;
+                curJumping = false;
+            }
+
+            if (player.isClient || player.isBot)
+            {
+                float speed = walkSpeed * (inputIsSprinting ? sprintCoef : 1f) * (inputIsCrouching ? crouchCoef : 1f);
+                Vector3 walk = move * speed;
+                // Walls: no walking into a solid collider at knee height.
+                if (walk != Vector3.zero && Physics.Raycast(tf.position + Vector3.up * stepHeight, walk.normalized, out hit, bodyCol.radius + 0.3f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+                    walk = Vector3.zero;
+                vel.x = walk.x;
+                vel.z = walk.z;
+
+                if (inputIsJumping && isGrounded && !soldier.onLadder)
+                {
+                    vel.y = jumpSpeed;
+                    curJumping = true;
+                    isGrounded = false;
+                }
+                inputIsJumping = false;
+            }
+            if (soldier.onLadder) vel.y = 0f;
+            rb.useGravity = !soldier.onLadder && !isGrounded;
+            rb.velocity = vel;
+        }
     }
 }

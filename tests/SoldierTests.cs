@@ -1,0 +1,102 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zalritor;
+using static Harness;
+
+public class SoldierTests
+{
+	/// <summary>Arena as host, soldier (car 2) on the red team, bots spawned.</summary>
+	internal static Player JoinAsSoldier()
+	{
+		Start();
+		Game.inEditorTestMapMode = true;
+		MainMenu.chosenRoomName = "test";
+		MainMenu.pIsHost = true;
+		Game.chosenCarNum = 2;
+		Engine.LoadScene("Arena");
+		RunUntil(() => Find("btnRed") != null, 5, "choose team panel");
+		Do("click btnRed");
+		RunUntil(() => Game.s.hasClient && BotManager.s.bots.Count > 0 && Game.s.client.soldier.gunventory.currentGun != null, 5, "client and bots");
+		return Game.s.client;
+	}
+
+	/// <summary>Puts an entity at pos facing +z (or dir), at rest.</summary>
+	internal static void Place(PlayerEntity e, Vector3 pos, Vector3? dir = null)
+	{
+		e.tf.position = pos;
+		e.tf.rotation = Quaternion.LookRotation(dir ?? Vector3.forward);
+		e.rb.velocity = Vector3.zero;
+	}
+
+	[Fact]
+	public void AloneInTheRoomBotsSpawnOnBothTeamsAndMove()
+	{
+		Player me = JoinAsSoldier();
+		var bots = BotManager.s.bots;
+		Assert.Equal(5, bots.Count);
+		Assert.Equal(3, bots.Count(b => b.teamName == "blue" && b.isEnemy));
+		Assert.Equal(2, bots.Count(b => b.teamName == "red" && !b.isEnemy));
+		Assert.All(bots, b => Assert.Contains(b, Game.s.otherPlayers));
+		Vector3[] start = bots.Select(b => b.curEntity.tf.position).ToArray();
+		Run(3);
+		Assert.All(bots.Select((b, i) => (b.curEntity.tf.position - start[i]).magnitude), d => Assert.True(d > 5, "moved " + d));
+	}
+
+	[Fact]
+	public void TheSoldierWalksJumpsAndClimbsTheLadder()
+	{
+		Player me = JoinAsSoldier();
+		PlayerEntity s = me.curEntity;
+		Place(s, new Vector3(-100, 0, 0));
+		Do("hold w 1");
+		Assert.InRange(s.tf.position.z, 3.5f, 4.5f);
+		Do("press space");
+		Run(0.2f);
+		Assert.True(s.tf.position.y > 0.5f && !me.soldier.character.isGrounded);
+		Run(1);
+		Assert.True(me.soldier.character.isGrounded);
+		Assert.Equal(0, s.tf.position.y, 2);
+
+		// at the tower's ladder, looking up: W climbs onto the top (10 up)
+		Place(s, new Vector3(15, 0, -120), Vector3.right);
+		Do("mouse 0 250");
+		Do("hold w 1");
+		Assert.True(me.soldier.onLadder);
+		RunUntil(() => { Input.SetKey(KeyCode.W, true); return s.tf.position.x > 18; }, 6, "over the top");
+		Input.SetKey(KeyCode.W, false);
+		Run(1);
+		Assert.Equal(10, s.tf.position.y, 1);
+		Assert.False(me.soldier.onLadder);
+	}
+
+	[Fact]
+	public void GunsChangeByKeysAndWheelAndTheGrenadeReverts()
+	{
+		Player me = JoinAsSoldier();
+		GunventoryClient inv = (GunventoryClient)me.soldier.gunventory;
+		Do("press 2");
+		Assert.Equal("Rifle", Text("currentGunText"));
+		Do("press 9");
+		Assert.Equal(1, inv.currentGunID);
+		Do("scroll 1");
+		Do("scroll 1");
+		Assert.Equal(2, inv.currentGunID);
+		Do("scroll -1");
+		Do("scroll -1");
+		Do("scroll -1");
+		Assert.Equal(0, inv.currentGunID);
+		Assert.Equal("12", Text("ammoLeftText"));
+
+		// G: to the launcher, the throw after 0.9 s, keys locked, back to the pistol after 2.7 s
+		Do("press g");
+		Assert.Equal("GrenadeLauncher", Text("currentGunText"));
+		Run(1);
+		Assert.Equal("2", Text("ammoLeftText"));
+		Assert.NotNull(Find("Grenade(Clone)"));
+		Do("press 2");
+		Assert.Equal(2, inv.currentGunID);
+		Run(1.7f);
+		Assert.Equal("Pistol", Text("currentGunText"));
+	}
+}
