@@ -63,6 +63,7 @@ namespace Play
 			s.offWhileDrivingComps = new MonoBehaviour[] { character, look, gun };
 			s.offWhileDrivingObjs = new[] { rig, s.bodyMesh };
 			s.offWhileDrivingCols = new Collider[] { body };
+			s.deactivateOnDeathObjs = new[] { rig, s.bodyMesh };
 			s.ragdollObj = Ragdoll();
 			return soldier;
 		}

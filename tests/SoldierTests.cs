@@ -44,7 +44,7 @@ public class SoldierTests
 	}
 
 	[Fact]
-	public void TheSoldierWalksJumpsAndClimbsTheLadder()
+	public void TheSoldierWalksJumpsClimbsTheLadderAndEntersTheTunnel()
 	{
 		Player me = JoinAsSoldier();
 		PlayerEntity s = me.curEntity;
@@ -68,6 +68,13 @@ public class SoldierTests
 		Run(1);
 		Assert.Equal(10, s.tf.position.y, 1);
 		Assert.False(me.soldier.onLadder);
+
+		Place(s, new Vector3(-20, 0, -120));
+		Run(0.1f);
+		Assert.True(s.insideUnderwaterTunnel);
+		Place(s, new Vector3(-30, 0, -120));
+		Run(0.1f);
+		Assert.False(s.insideUnderwaterTunnel);
 	}
 
 	[Fact]
