@@ -79,7 +79,8 @@ namespace Zalritor
             RaycastHit hit;
             bool ground = Physics.Raycast(tf.position + Vector3.up * stepHeight, Vector3.down, out hit, reach + 0.05f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
             isGrounded = ground && vel.y <= 0.01f;
-            if (isGrounded && !soldier.onLadder)
+            // on a ladder the feet only stop at the ground, they are not pulled down to it
+            if (isGrounded && (!soldier.onLadder || hit.distance < stepHeight))
             {
                 tf.position = tf.position.newY(tf.position.y + stepHeight - hit.distance);
                 vel.y = 0f;
