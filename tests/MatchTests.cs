@@ -22,10 +22,11 @@ public class MatchTests
 		return login;
 	}
 
-	/// <summary>LoadArena, then the team chosen with a click; roundSecs shortens the round.</summary>
-	public static Player JoinArena(string team = "red", float roundSecs = 0)
+	/// <summary>LoadArena, then the team chosen with a click; roundSecs shortens the round, carNum picks the entity.</summary>
+	public static Player JoinArena(string team = "red", float roundSecs = 0, int carNum = 0)
 	{
 		LoadArena();
+		if (carNum > 0) Game.chosenCarNum = carNum;
 		if (roundSecs > 0) GameData.s.settings.totalTimePerRound = roundSecs;
 		RunUntil(() => Find("ChooseTeamPanel") != null, 5, "choose team panel");
 		Do("click btn" + (team == "red" ? "Red" : "Blue"));
@@ -33,9 +34,10 @@ public class MatchTests
 		return Game.s.client;
 	}
 
-	/// <summary>Another player in the game's list (no entity).</summary>
+	/// <summary>Another player in the game's list (no entity); a human one sends the bots away.</summary>
 	public static Player Other(string team, int photonID, int actorID = 0, bool isBot = false)
 	{
+		if (!isBot) BotManager.s.otherPlayerJoinedRoom();
 		Player p = new GameObject("other" + photonID).AddComponent<Player>();
 		p.teamName = team;
 		p.teamNameEnum = team == "blue" ? TeamName.Blue : TeamName.Red;

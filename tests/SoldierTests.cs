@@ -6,19 +6,12 @@ using static Harness;
 
 public class SoldierTests
 {
-	/// <summary>Arena as host, soldier (car 2) on the red team, bots spawned.</summary>
+	/// <summary>Arena joined as a soldier (car 2) on the red team, bots spawned.</summary>
 	internal static Player JoinAsSoldier()
 	{
-		Start();
-		Game.inEditorTestMapMode = true;
-		MainMenu.chosenRoomName = "test";
-		MainMenu.pIsHost = true;
-		Game.chosenCarNum = 2;
-		Engine.LoadScene("Arena");
-		RunUntil(() => Find("btnRed") != null, 5, "choose team panel");
-		Do("click btnRed");
-		RunUntil(() => Game.s.hasClient && BotManager.s.bots.Count > 0 && Game.s.client.soldier.gunventory.currentGun != null, 5, "client and bots");
-		return Game.s.client;
+		Player me = MatchTests.JoinArena("red", 0, 2);
+		RunUntil(() => BotManager.s.bots.Count > 0 && me.soldier.gunventory.currentGun != null, 5, "bots and guns");
+		return me;
 	}
 
 	/// <summary>Puts an entity at pos facing +z (or dir), at rest.</summary>

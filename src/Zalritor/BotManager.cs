@@ -104,6 +104,7 @@ namespace Zalritor
         {
             foreach (Player bot in bots)
             {
+                Player.players.Remove(bot);
                 Game.s.removeOtherPlayer(bot);
                 Destroy(bot.gameObject);
             }

@@ -70,9 +70,9 @@ namespace UnityEngine.Networking
 {
 	public class DownloadHandler
 	{
-		internal string value = "";
-		public string text => value;
-		public byte[] data => System.Text.Encoding.UTF8.GetBytes(value);
+		internal Task<Http.Reply> reply;
+		public string text => reply != null && reply.IsCompleted ? reply.Result.text : "";
+		public byte[] data => System.Text.Encoding.UTF8.GetBytes(text);
 	}
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -100,8 +100,9 @@ namespace UnityEngine.Networking
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			task = Http.Send(url, method == "GET" ? null : form);
-			Task done = task.ContinueWith(t => downloadHandler.value = t.Result.text);
-			return new UnityWebRequestAsyncOperation { task = done };
+			// the reply itself is what the frame waits for (a continuation could lag behind it)
+			downloadHandler.reply = task;
+			return new UnityWebRequestAsyncOperation { task = task };
 		}
 		Http.Reply Result => task != null && task.IsCompleted ? task.Result : null;
 		public bool isDone => Result != null;
