@@ -16,7 +16,7 @@ namespace Play
 			game.playerResetEnabled = true;
 			GameObject go = game.gameObject;
 			go.AddComponent<PhotonView>().viewID = 1;
-			GameManager gm = go.AddComponent<GameManager>();
+			GameManager gm = (GameManager)go.AddComponent(ArenaPlayMode == PlayMode.Race ? typeof(GameManagerRace) : typeof(GameManager));
 			gm.playerPrefab = Prefabs.Player;
 			go.AddComponent<BotManager>();
 			go.AddComponent<DebriManager>();
@@ -27,6 +27,7 @@ namespace Play
 			ArenaSoldierProps(game);
 			Hud();
 			ArenaBehaviours(game);
+			ArenaModes(game);
 		}
 
 		/// <summary>The ground, spawn points, the two bases with their triggers and fireworks, the flags.</summary>
@@ -63,7 +64,7 @@ namespace Play
 			tags.panelRedTeam = redTeam.transform;
 			tags.panelBlueTeam = blueTeam.transform;
 
-			CanvasGame cg = canvas.AddComponent<CanvasGame>();
+			CanvasGame cg = (CanvasGame)canvas.AddComponent(ArenaPlayMode == PlayMode.Defend ? typeof(CanvasDefend) : typeof(CanvasGame));
 			cg.panelBlackCover = B.Panel("PanelBlackCover", canvas.transform, false);
 			cg.centeredReticle = B.UI("centeredReticle", canvas.transform);
 			cg.centeredReticle.AddComponent<Image>();

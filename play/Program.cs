@@ -18,6 +18,7 @@ namespace Play
 		public static int Main(string[] args)
 		{
 			string scene = args.Length > 0 ? args[0] : "Splash";
+			if (args.Length > 1) Scenes.ArenaModeArg(args[1]);
 			PlayerPrefs.UseFile(Path.Combine(Environment.CurrentDirectory, "zalritor.prefs"));
 			Scenes.Register();
 			Engine.LoadScene(scene);

@@ -36,6 +36,7 @@ namespace Play
 			ui.txtBucks = B.Text("txtBucks", lobby.transform);
 			ui.txtRank = B.Text("txtRank", lobby.transform);
 			ui.txtMap = B.Text("txtMap", lobby.transform);
+			game.GetComponent<mgChat>().txtLobbyPlayers = B.Text("txtLobbyPlayers", lobby.transform);
 			B.Button("btnMapArena", lobby.transform, () => ui.chooseMap(1), "Arena");
 			B.Button("btnStart", lobby.transform, () => ads.loadChosenMap(), "Start");
 			B.Button("btnGarage", lobby.transform, () => MainMenu.s.loadLevel("Garage"), "Garage");
