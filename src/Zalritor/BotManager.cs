@@ -86,6 +86,7 @@ namespace Zalritor
             Game g = Game.s;
             killer.killsWon++;
             g.addTeamKill(killer.teamNameEnum);
+            g.gameManager.botKill(killer, killed);
             if (g.hasClient && killer.teamName == g.client.teamName)
             {
                 int xp = killed.curEntity.getXPEarnedForKill(killer.curEntity);

@@ -488,6 +488,7 @@ namespace Zalritor
                                        logged = true;
                                        isGuest = false;
                                        updateXPstats();
+                                       mgChat.s.startAddLobbyPlayer();
                                        splashUI.showLobby();
                                        StartCoroutine(savePlayerCountryCode());}break; 
                 case "accountAlreadyExists" : {formText = "PROBLEM!\nThat Login ID already exists!\n(Please choose another)";}break;       
