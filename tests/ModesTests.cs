@@ -67,6 +67,55 @@ public class ModesTests : IDisposable
 		Assert.Equal(new[] { red, blue }, new[] { (int)PhotonNetwork.room.CustomProperties["redGoals"], (int)PhotonNetwork.room.CustomProperties["blueGoals"] });
 	}
 
+	static mgCar JoinRace()
+	{
+		Scenes.ArenaModeArg("race");
+		MatchTests.LoadArena();
+		RunUntil(() => Game.s.gameState == GameState.Racing, 6, "race start");
+		return Game.s.client.drivingCar;
+	}
+
+	/// <summary>Puts the car on the path points from..to-1 in turn (past the last, from the first again).</summary>
+	static void Drive(mgCar car, int from, int to)
+	{
+		for (int i = from; i < to; i++)
+		{
+			car.tf.position = Paths.s.points[i % Paths.s.points.Count].position;
+			car.rb.velocity = Vector3.zero;
+			Run(0.1f);
+		}
+	}
+
+	[Fact]
+	public void ALapCountsPastHalfThePathPoints()
+	{
+		mgCar car = JoinRace();
+		Assert.Equal(GameObject.Find("start0").transform.position, car.spawnTF.position);
+		Drive(car, 0, 6);
+		Drive(car, 0, 1);
+		Assert.Equal(1, car.curLap);
+		Drive(car, 1, 31);
+		Assert.Equal(2, car.curLap);
+		Assert.Contains("textmesh infoTxt(Clone): \"Lap 2 of 3\"", Screen());
+		Drive(car, 1, 31);
+		Assert.Contains("textmesh infoTxt(Clone): \"Final Lap!\"", Screen());
+	}
+
+	[Theory]
+	[InlineData(50, 2, 0)]     // the infield's ResetCube
+	[InlineData(60, 1, 400)]   // farther than maxDistToTrack
+	public void OffTheTrackIsTheWrongWayAndTheCarComesBackOnTheTrack(float x, float y, float z)
+	{
+		mgCar car = JoinRace();
+		Drive(car, 0, 12);
+		car.tf.position = new Vector3(x, y, z);
+		Run(0.1f);
+		Assert.Contains("textmesh infoTxt(Clone): \"WRONG WAY!\"", Screen());
+		Assert.False(car.isAlive);
+		RunUntil(() => car.isAlive, 6, "respawn");
+		Assert.Equal(Paths.s.points[10].position + Vector3.up * 2, car.tf.position);
+	}
+
 	[Fact]
 	public void DefendCountsTheEnemiesKilledAndPaysForThem()
 	{

@@ -1119,7 +1119,7 @@ public class mgCar : PlayerEntity {
 			
 			// The message is not repeated while it is still the last one shown.
 			if(g.lastInformMsg != s)
-				g.inform(s,0.5f,Color.red,false);
+				g.StartCoroutine(g.inform(s,0.5f,Color.red,false));
 		}
 		
 		// Cause instant suicide:
