@@ -7,9 +7,58 @@ namespace Play
 {
 	public static partial class Scenes
 	{
-		/// <summary>The map's vehicles: a car to drive, the water, a boat, the carriers with their jets.</summary>
+		/// <summary>
+		/// The map's vehicles: a car and a jet parked by the red spawn, the sea east of the land
+		/// (x over 500) with a boat and the two carriers, a speed pad, the kill plane below, and the
+		/// speedometer on the camera.
+		/// </summary>
 		static void ArenaVehicles(Game game)
 		{
+			Parked(Prefabs.Cars[0], new Vector3(10, 1.2f, -130));
+			Parked(Prefabs.Cars[3], new Vector3(-15, 1.2f, -130));
+			Parked(Prefabs.Cars[2], new Vector3(530, 0, -130));
+
+			GameObject water = B.Obj("Water", null, new Vector3(1000, 0, 0), typeof(MeshRenderer));
+			water.tag = "Water";
+			water.layer = LayerMask.NameToLayer("Water");
+			water.transform.localScale = new Vector3(1000, 1, 1000);
+			game.assignWaterY = water.transform;
+
+			Carrier(TeamName.Red, new Vector3(700, 0, -150));
+			Carrier(TeamName.Blue, new Vector3(700, 0, 150));
+
+			B.Box("Decal_Speed", null, new Vector3(-30, 0.5f, -100), new Vector3(8, 1, 6), true);
+			B.Box("Collider_Road_Bot", null, new Vector3(0, -60, 0), new Vector3(4000, 10, 4000), true);
+
+			Transform cam = Camera.main.transform;
+			GameObject dash = B.Obj("Speedometer", cam, new Vector3(0, -2, 5), typeof(MeshRenderer));
+			CarDash cd = dash.AddComponent<CarDash>();
+			cd.txtSpeed = B.TextMesh("txtSpeed", dash.transform, new Vector3(-1, 0, 0));
+			cd.txtTurbo = B.TextMesh("txtTurbo", dash.transform, new Vector3(1, 0, 0));
+		}
+
+		static void Parked(GameObject prefab, Vector3 pos)
+		{
+			GameObject v = UnityEngine.Object.Instantiate(prefab, pos, Quaternion.identity);
+			v.name = "Parked" + prefab.name;
+			v.GetComponent<mgCar>().isBuilt = true;
+			v.GetComponent<Rigidbody>().isKinematic = true;
+		}
+
+		/// <summary>A carrier facing the land: the deck (ground for the wheels), the jet's spawnPos and the runway trigger.</summary>
+		static void Carrier(TeamName team, Vector3 pos)
+		{
+			GameObject carrier = B.Obj("AircraftCarrier-" + team, null, pos);
+			carrier.transform.rotation = Quaternion.Euler(0, -90, 0);
+			carrier.AddComponent<Rigidbody>().isKinematic = true;
+			B.Box("Deck", carrier.transform, new Vector3(0, 5, 0), new Vector3(40, 10, 200)).layer = LayerMask.NameToLayer("Ground");
+			B.Obj("spawnPos", carrier.transform, new Vector3(0, 11.5f, -85));
+			GameObject runway = B.Box("Runway", carrier.transform, new Vector3(0, 12, 0), new Vector3(20, 4, 190), true);
+			runway.SetActive(false);
+			AircraftCarrier ac = runway.AddComponent<AircraftCarrier>();
+			ac.teamName = team;
+			ac.runwaySnd = B.Clip("Runway");
+			runway.SetActive(true);
 		}
 	}
 }

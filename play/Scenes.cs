@@ -19,15 +19,10 @@ namespace Play
 		public static ArenaMode ArenaArenaMode = ArenaMode.CaptureTheFlag;
 		public static bool ArenaSoccar = false;
 
-		static bool registered;
-
+		/// <summary>The prefabs are made anew each time: the engine's reset destroys them.</summary>
 		public static void Register()
 		{
-			if (!registered)
-			{
-				Prefabs.Build();
-				registered = true;
-			}
+			Prefabs.Build();
 			Engine.RegisterScene("Splash", 0, Splash);
 			Engine.RegisterScene("Garage", 1, Garage);
 			Engine.RegisterScene("Arena", 2, Arena);

@@ -443,10 +443,6 @@ namespace Zalritor {
 			g.client.assignTeam (chooseTeamName, true);
 			car = g.client.drivingCar;
 
-			if (car && car.carType == CarType.Jet) {
-				car.jetParams.aircraftCarrier.init (car);
-			}
-
 			if (Game.isSinglePlayer) {
 				//IS GuestPlayer Entity !!!
 				Transform spawnTF = new GameObject ("spawnTF").transform;
@@ -457,6 +453,10 @@ namespace Zalritor {
 				g.client.curEntity.initPos (spawnTF);
 			} else {
 				g.client.curEntity.initPos (null);
+			}
+
+			if (car && car.carType == CarType.Jet) {
+				car.jetParams.aircraftCarrier.init (car);
 			}
 			g.client.curEntity.stopFreezeMode ();
 

@@ -26,12 +26,17 @@ namespace Zalritor
         public Vector2 mouseSensitivity = new Vector2(60f, 40f);
         public Vector2 bankingClamp = new Vector2(60f, 45f);
 
+        /// <summary>The jet takes off from its team's carrier.</summary>
         public void assignTeam(TeamName teamName)
         {
+            foreach (AircraftCarrier carrier in FindObjectsOfType<AircraftCarrier>())
+                if (carrier.teamName == teamName)
+                    aircraftCarrier = carrier;
         }
 
         public void explode()
         {
+            isOnRunway = false;
         }
     }
 }
