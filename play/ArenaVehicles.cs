@@ -35,6 +35,7 @@ namespace Play
 			CarDash cd = dash.AddComponent<CarDash>();
 			cd.txtSpeed = B.TextMesh("txtSpeed", dash.transform, new Vector3(-1, 0, 0));
 			cd.txtTurbo = B.TextMesh("txtTurbo", dash.transform, new Vector3(1, 0, 0));
+			cd.txtAltitude = B.TextMesh("txtAltitude", dash.transform, new Vector3(0, 0.5f, 0));
 		}
 
 		static void Parked(GameObject prefab, Vector3 pos)

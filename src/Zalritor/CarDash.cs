@@ -3,14 +3,15 @@ using UnityEngine;
 namespace Zalritor
 {
     /// <summary>
-    /// The speedometer (Game's speedometer object): shows the driven car's curSpeed and its turbo
-    /// juice, which flashes when an orb refills it.
+    /// The speedometer (Game's speedometer object): shows the driven car's curSpeed, its altitude
+    /// and its turbo juice, which flashes when an orb refills it.
     /// </summary>
     public class CarDash : MonoBehaviour
     {
         public static CarDash s;
         public TextMesh txtSpeed;
         public TextMesh txtTurbo;
+        public TextMesh txtAltitude;
         public Color turboColor = Color.white;
         public Color highlightColor = Color.yellow;
         float cHighlight;
@@ -38,6 +39,7 @@ namespace Zalritor
             if (!car) return;
             txtSpeed.text = Mathf.RoundToInt(car.curSpeed) + " km/h";
             txtTurbo.text = "Turbo " + Mathf.RoundToInt(car.turboJuice) + "%";
+            txtAltitude.text = "Alt " + Mathf.RoundToInt(car.altitude) + " m";
         }
     }
 }

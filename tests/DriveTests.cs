@@ -1,0 +1,174 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zalritor;
+using static Harness;
+
+public class DriveTests
+{
+	static int accounts;
+
+	/// <summary>A new account through Splash, car number carNum as the garage would choose it, the Arena started, team red.</summary>
+	static mgCar Join(int carNum)
+	{
+		LoginTests.Welcome();
+		LoginTests.Submit("driver" + ++accounts, "pw", "Driver" + accounts);
+		LoginTests.UntilLobby();
+		Game.s.setChosenCarNum(carNum);
+		Do("click btnStart");
+		RunUntil(() => Find("ChooseTeamPanel") != null, 10, "choose team panel");
+		Do("click btnRed");
+		RunUntil(() => Game.s.gameState == GameState.Battle, 5, "battle");
+		return Game.s.client.drivingCar;
+	}
+
+	static bool Playing(mgCar car, AudioClip clip) => car.GetComponents<AudioSource>().Any(s => s.clip == clip && s.isPlaying || s.lastOneShot == clip);
+
+	[Fact]
+	public void HoldingWDrivesTheArenaCarForwardOnTheGroundAndDTurnsIt()
+	{
+		mgCar car = Join(1);
+		Vector3 start = car.tf.position;
+		Do("hold w 2");
+		Assert.InRange(car.tf.position.z - start.z, 30, 80);
+		Assert.InRange(car.tf.position.y, 0.5f, 1.5f);
+		Assert.Equal(4, car.wheelsOnGround);
+		Assert.Contains("textmesh txtSpeed: \"" + Mathf.RoundToInt(car.curSpeed) + " km/h\"", Screen());
+
+		Input.SetKey(KeyCode.W, true);
+		Do("hold d 1");
+		Assert.InRange(car.tf.eulerAngles.y, 20, 120);
+		Assert.InRange(car.tf.position.x - start.x, 5, 60);
+		Assert.Equal(4, car.wheelsOnGround);
+		Assert.Same(car.GetComponent<CarCam>(), Game.s.cam);
+		Assert.InRange(Vector3.Distance(Camera.main.transform.position, car.tf.position), 8, 20);
+	}
+
+	[Fact]
+	public void TurboBurnsJuiceOnlyFromAbove20AndRechargesWhenOff()
+	{
+		mgCar car = Join(1);
+		AudioClip turbo = car.carSound.turboSnd;
+		Input.SetKey(KeyCode.LeftShift, true);
+		Run(1);
+		Assert.True(car.turboActive && Playing(car, turbo));
+		Assert.InRange(car.turboJuice, 67, 73);
+
+		Input.SetKey(KeyCode.LeftShift, false);
+		Run(2);
+		Assert.False(car.turboActive || Playing(car, turbo));
+		Assert.InRange(car.turboJuice, 77, 83);
+
+		car.turboJuice = 15;
+		Input.SetKey(KeyCode.LeftShift, true);
+		Run(0.5f);
+		Assert.False(car.turboActive);
+		RunUntil(() => car.turboActive, 2, "turbo once juice passes 20");
+		Assert.InRange(car.turboJuice, 19, 21);
+	}
+
+	[Fact]
+	public void HeldSpaceJumpsFromTheGroundOnlyOncePerLock()
+	{
+		mgCar car = Join(1);
+		Input.SetKey(KeyCode.Space, true);
+		float top = 0, prevJump = -1;
+		int jumps = 0, prevFrames = car.cJumpFrames;
+		for (float t = 0; t < 3; t += 0.02f)
+		{
+			Run(0.02f);
+			if (car.cJumpFrames < prevFrames)
+			{
+				Assert.True(prevJump < 0 || Time.time - prevJump >= 0.99f, "ground jump within the lock");
+				prevJump = Time.time;
+				jumps++;
+			}
+			prevFrames = car.cJumpFrames;
+			top = Mathf.Max(top, car.tf.position.y);
+		}
+		Assert.InRange(jumps, 2, 3);
+		Assert.InRange(top, 3, 10);
+		Input.SetKey(KeyCode.Space, false);
+		Run(0.1f);
+		Assert.False(Playing(car, car.carSound.jumpSnd));
+	}
+
+	[Theory]
+	[InlineData(3, true)]
+	[InlineData(1, false)]
+	public void BelowTheWaterLineABoatFloatsAndACarDrownsAndRespawns(int carNum, bool floats)
+	{
+		mgCar car = Join(carNum);
+		car.tf.position = new Vector3(600, 8, -100);
+		RunUntil(() => car.cOnWater > 0, 3, "water");
+		Assert.True(Playing(car, car.carSound.splashSnd));
+		Run(3);
+		Assert.Equal(floats, car.isAlive);
+		if (floats)
+		{
+			Assert.True(car.isFloating);
+			Assert.InRange(car.tf.position.y, -0.6f, 0);
+			return;
+		}
+		RunUntil(() => car.isAlive, 6, "respawn");
+		Assert.Equal(GameObject.Find("spawnPos_red").transform.position, car.tf.position);
+		Assert.Equal(100, car.health);
+	}
+
+	[Fact]
+	public void TheBoatsWakeStartsAt5GrowsFadesInThenOutAndGoes()
+	{
+		mgCar boat = Join(3);
+		boat.tf.position = new Vector3(600, 0, -100);
+		Input.SetKey(KeyCode.W, true);
+		RunUntil(() => GameObject.Find("WakeSeg(Clone)") != null, 3, "wake");
+		Transform wake = GameObject.Find("WakeSeg(Clone)").transform;
+		Material mat = wake.GetComponent<MeshRenderer>().material;
+		Assert.InRange(wake.localScale.x, 5f, 5.03f);
+		Assert.Equal(0.2f, wake.position.y, 3);
+		Run(1);
+		Assert.InRange(mat.color.a, 0.9f, 1f);
+		Assert.InRange(wake.localScale.x, 5 * 1.28f, 5 * 1.29f);
+		Run(1);
+		Assert.InRange(mat.color.a, 0.3f, 0.4f);
+		Run(1.1f);
+		Assert.True(wake == null);
+	}
+
+	[Fact]
+	public void TheJetIsHeldOnItsCarriersRunwayThenTakesOffWithAContrail()
+	{
+		mgCar jet = Join(4);
+		Transform spawn = GameObject.Find("AircraftCarrier-Red").transform.Find("spawnPos");
+		RunUntil(() => jet.jetParams.isOnRunway, 1, "runway");
+		Assert.True(Vector3.Distance(jet.tf.position, spawn.position) < 3);
+		jet.tf.rotation = Quaternion.Euler(30, 0, 0);
+		Run(0.5f);
+		Assert.Equal(spawn.rotation.eulerAngles, jet.tf.rotation.eulerAngles);
+		Assert.InRange(jet.tf.position.y, 10.5f, 11.6f);
+		Assert.True(jet.turboActive);
+
+		Input.SetMousePosition(new Vector3(960, 700, 0));
+		RunUntil(() => !jet.jetParams.isOnRunway, 6, "leaving the runway");
+		Run(3);
+		Assert.InRange(jet.altitude, 15, 100);
+		Assert.InRange(jet.curVelocityMag, 50, 110);
+		Assert.Equal(jet.curVelocityMag * 0.1f, jet.GetComponentInChildren<TrailRenderer>().widthMultiplier, 1);
+	}
+
+	[Fact]
+	public void ACarTakenByOnePlayerIsRefusedToASecond()
+	{
+		Join(1);
+		mgCar parked = GameObject.Find("ParkedCar").GetComponent<mgCar>();
+		Player other = new GameObject("other").AddComponent<Player>();
+		other.photonID = 2001;
+		Game.s.addOtherPlayer(other);
+		Assert.True(CarManager.s.insertPlayer(parked.netID, 2001));
+		Assert.Same(parked, other.drivingCar);
+		Assert.True(CarManager.s.insertPlayer(parked.netID, 2001));
+		Assert.False(CarManager.s.insertPlayer(parked.netID, Game.s.client.photonID));
+		Assert.False(CarManager.s.exitPlayer(parked.netID, Game.s.client.photonID));
+		Assert.Same(other, parked.player);
+	}
+}
