@@ -6,17 +6,12 @@ using static Harness;
 
 public class DriveTests
 {
-	static int accounts;
-
-	/// <summary>A new account through Splash, car number carNum as the garage would choose it, the Arena started, team red.</summary>
+	/// <summary>The Arena joined through the lobby with car number carNum, as the garage would choose it, team red.</summary>
 	static mgCar Join(int carNum)
 	{
-		LoginTests.Welcome();
-		LoginTests.Submit("driver" + ++accounts, "pw", "Driver" + accounts);
-		LoginTests.UntilLobby();
+		MatchTests.LoadArena();
 		Game.s.setChosenCarNum(carNum);
-		Do("click btnStart");
-		RunUntil(() => Find("ChooseTeamPanel") != null, 10, "choose team panel");
+		RunUntil(() => Find("ChooseTeamPanel") != null, 5, "choose team panel");
 		Do("click btnRed");
 		RunUntil(() => Game.s.gameState == GameState.Battle, 5, "battle");
 		return Game.s.client.drivingCar;
@@ -161,9 +156,7 @@ public class DriveTests
 	{
 		Join(1);
 		mgCar parked = GameObject.Find("ParkedCar").GetComponent<mgCar>();
-		Player other = new GameObject("other").AddComponent<Player>();
-		other.photonID = 2001;
-		Game.s.addOtherPlayer(other);
+		Player other = MatchTests.Other("blue", 2001);
 		Assert.True(CarManager.s.insertPlayer(parked.netID, 2001));
 		Assert.Same(parked, other.drivingCar);
 		Assert.True(CarManager.s.insertPlayer(parked.netID, 2001));
