@@ -1,0 +1,196 @@
+using System.IO;
+using Play;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Zalritor;
+using static Harness;
+
+/// <summary>The options and the HUD: volume, mute, Esc, cursor, full screen, FPS, hover, sponsor link, instructions.</summary>
+public class OptionsTests
+{
+	[Fact]
+	public void VolumeMuteEscFullScreenFpsAndVersionOnTheArenaHud()
+	{
+		MatchTests.JoinArena();
+		Assert.Equal("v1.0", Text("tVersion"));
+		Assert.Equal("60", Text("tFPS"));
+		Do("slide sliderMusic 0.3");
+		Do("slide sliderSfx 0.5");
+		Assert.Contains("audio Game: Music 0.30", Screen());
+		Assert.Contains("audio Ambient: Ambient 0.50", Screen());
+		Assert.Equal((0.3f, 0.5f), (PlayerPrefs.GetFloat("musicVol"), PlayerPrefs.GetFloat("sfxVol")));
+
+		Do("press m");
+		Assert.Contains("textmesh infoTxt(Clone): \"Audio Off\"", Screen());
+		Assert.Equal(0, AudioListener.volume);
+		Do("press m");
+		Assert.Contains("textmesh infoTxt(Clone): \"Audio On\"", Screen());
+		Assert.Equal(1, AudioListener.volume);
+
+		Assert.Contains("cursor: visible, lock None, Cursor-Reticle", Screen());
+		Do("press escape");
+		Assert.Contains("cursor: visible, lock None, system", Screen());
+
+		Do("click bFullscreen");
+		Assert.Contains("display: 1920x1080 full screen", Screen());
+		Run(1.1f);
+		Assert.Null(Find("bFullscreen"));
+
+		Assert.NotNull(Find("InstructionsPanel"));
+		Do("press w");
+		Run(0.6f);
+		Assert.Null(Find("InstructionsPanel"));
+	}
+
+	[Theory]
+	[InlineData(true, false, true, "cursor: visible, lock None, system", false)]
+	[InlineData(false, false, true, "cursor: visible, lock None, Cursor-Reticle", false)]
+	[InlineData(false, true, true, "cursor: hidden, lock Locked", true)]
+	[InlineData(false, true, false, "cursor: visible, lock None, system", false)]
+	public void CursorIsTheReticleLockedForASoldierOnFootOrTheDefault(bool asDefault, bool soldierOnFoot, bool hasReticle, string cursor, bool centeredReticle)
+	{
+		MatchTests.LoadArena();
+		Player client = new GameObject("client").AddComponent<Player>();
+		if (soldierOnFoot) client.soldier = new GameObject("soldier").AddComponent<mgSoldier>();
+		Game.s.client = client;
+		if (!hasReticle) Game.s.cursorReticle = null;
+		Game.setCursor(asDefault);
+		Assert.Contains(cursor, Screen());
+		Assert.Equal(centeredReticle, CanvasGame.s.centeredReticle.activeSelf);
+	}
+
+	[Fact]
+	public void ButtonHoverShowsTheHoverCursorAndWhiteTextUntilExitOrClick()
+	{
+		Start("Splash");
+		Button btn = Find("btnLogin").GetComponent<Button>();
+		Text txt = Find("btnLogin-Text").GetComponent<Text>();
+		txt.color = Color.black;
+		ButtonHover hover = btn.gameObject.AddComponent<ButtonHover>();
+		Run(0.1f);
+		var e = new PointerEventData(EventSystem.current);
+
+		hover.OnPointerEnter(e);
+		Assert.Equal("Cursor-Hover", Cursor.current.name);
+		Assert.Equal(Color.white, txt.color);
+		Do("click btnLogin");
+		Assert.Null(Cursor.current);
+		Assert.Equal(Color.black, txt.color);
+
+		hover.cursorOffOnClick = false;
+		hover.OnPointerEnter(e);
+		Do("click btnLogin");
+		Assert.Equal("Cursor-Hover", Cursor.current.name);
+		hover.OnPointerExit(e);
+		Assert.Null(Cursor.current);
+		Assert.Equal(Color.black, txt.color);
+
+		btn.interactable = false;
+		hover.OnPointerEnter(e);
+		Assert.Null(Cursor.current);
+		Assert.Equal(Color.black, txt.color);
+	}
+
+	[Theory]
+	[InlineData("games.example", 2, "https://games.example")]
+	[InlineData("games.example", -1, null)]
+	[InlineData("", -1, "https://sponsor-site.example")]
+	public void SponsorLinkBrightensOnHoverAndOpensTheSponsorUnlessPastTheOffsetLevel(string sponsor, int offsetLevelNum, string url)
+	{
+		Start("Splash");
+		Run(0.1f);
+		GameData.s.settings.sponsor = sponsor;
+		Game.offsetLevelNum = offsetLevelNum;
+		GameObject link = B.Box("SponsorLink", null, Vector3.zero, Vector3.one);
+		Material mat = link.AddComponent<MeshRenderer>().material;
+		link.AddComponent(System.Type.GetType("Zalritor.BtnSponsorLink, Zalritor"));
+		Run(0.1f);
+		if (url == null)
+		{
+			Assert.Null(Find("SponsorLink"));
+			return;
+		}
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), mat.color);
+		link.SendMessage("OnMouseEnter");
+		Assert.Equal(Color.white, mat.color);
+		link.SendMessage("OnMouseExit");
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), mat.color);
+
+		var output = new StringWriter();
+		TextWriter stdout = System.Console.Out;
+		System.Console.SetOut(output);
+		try { Do("click SponsorLink"); }
+		finally { System.Console.SetOut(stdout); }
+		Assert.Contains("OpenURL: " + url, output.ToString());
+	}
+
+	[Theory]
+	[InlineData("w")]
+	[InlineData("s")]
+	[InlineData("left shift")]
+	[InlineData("mouse0")]
+	[InlineData("countdown")]
+	public void InstructionsPanelShrinksAwayOnTheCountdownADriveKeyOrAClick(string trigger)
+	{
+		Start("Splash");
+		GameObject panel = B.Panel("InstructionsPanel", null);
+		panel.AddComponent<InstructionsPanel>();
+		Do("press a");
+		Run(1);
+		Assert.True(panel.activeSelf);
+		if (trigger == "countdown") Game.s.gameState = GameState.Countdown;
+		else Do("press " + trigger);
+		Run(0.2f);
+		float scale = panel.transform.localScale.x;
+		Assert.True(scale > 0 && scale < 1, "scale " + scale);
+		Run(0.4f);
+		Assert.False(panel.activeSelf);
+	}
+
+	[Fact]
+	public void FpsAverageKeepsAOneSecondSampleForTwentySeconds()
+	{
+		Start("Splash");
+		Run(2.5f);
+		Assert.InRange(Game.s.fpsAvg, 59.5f, 60);
+		Game.s.displayFps = false; // a 3 s hitch: no frames counted, then one low sample
+		Run(3);
+		Game.s.displayFps = true;
+		Run(1);
+		Assert.InRange(Game.s.fpsAvg, 55, 58);
+		Run(18);
+		Assert.InRange(Game.s.fpsAvg, 55, 58);
+		Run(3);
+		Assert.InRange(Game.s.fpsAvg, 59.5f, 60);
+	}
+
+	[Theory]
+	[InlineData(0, 1920, 1080)]
+	[InlineData(1, 1280, 720)]
+	[InlineData(2, 1366, 768)]
+	public void FullScreenTakesTheSaved16by9ResolutionIndexPlusOneByDefaultTheLast(int saved, int width, int height)
+	{
+		Start();
+		if (saved > 0) PlayerPrefs.SetInt("ScreenResIndexPlusOne" + "Zalritor", saved);
+		Engine.LoadScene("Splash");
+		Game.s.applyPlayerPreferredScreenResolutionToFullScreen();
+		Assert.Equal((width, height, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
+		Assert.Equal(saved > 0 ? saved : 4, PlayerPrefs.GetInt("ScreenResIndexPlusOne" + "Zalritor"));
+	}
+
+	[Fact]
+	public void NetworkStatusHearsEveryLoginAndLogout()
+	{
+		LoginTests.Welcome();
+		var heard = new System.Collections.Generic.List<NetStatus>();
+		NetworkStatus.onStatusChange += heard.Add;
+		LoginTests.Submit("net", "pw", "Net");
+		LoginTests.UntilLobby();
+		Do("click btnLogout");
+		LoginTests.Submit("net", "pw");
+		LoginTests.UntilLobby();
+		Assert.Equal(new[] { NetStatus.Connected, NetStatus.NotConnected, NetStatus.Connected }, heard);
+	}
+}
