@@ -6,16 +6,7 @@ using static Harness;
 
 public class DriveTests
 {
-	/// <summary>The Arena joined through the lobby with car number carNum, as the garage would choose it, team red.</summary>
-	static mgCar Join(int carNum)
-	{
-		MatchTests.LoadArena();
-		Game.s.setChosenCarNum(carNum);
-		RunUntil(() => Find("ChooseTeamPanel") != null, 5, "choose team panel");
-		Do("click btnRed");
-		RunUntil(() => Game.s.gameState == GameState.Battle, 5, "battle");
-		return Game.s.client.drivingCar;
-	}
+	static mgCar Join(int carNum) => MatchTests.JoinArena(carNum: carNum).drivingCar;
 
 	static bool Playing(mgCar car, AudioClip clip) => car.GetComponents<AudioSource>().Any(s => s.clip == clip && s.isPlaying || s.lastOneShot == clip);
 
@@ -149,6 +140,50 @@ public class DriveTests
 		Assert.InRange(jet.altitude, 15, 100);
 		Assert.InRange(jet.curVelocityMag, 50, 110);
 		Assert.Equal(jet.curVelocityMag * 0.1f, jet.GetComponentInChildren<TrailRenderer>().widthMultiplier, 1);
+	}
+
+	/// <summary>A soldier walks right from the red spawn to the parked car and presses E.</summary>
+	static Player EnterParkedCar()
+	{
+		Player client = MatchTests.JoinArena(carNum: 2);
+		Input.SetKey(KeyCode.D, true);
+		RunUntil(() => CanvasGame.s.tInfoCenter.text == "Press 'E' to Enter Vehicle", 5, "entry prompt");
+		Input.SetKey(KeyCode.D, false);
+		Do("press e");
+		return client;
+	}
+
+	[Fact]
+	public void ESeatsTheSoldierInTheParkedCarAndLetsHimOut4LeftAnd2UpUpright()
+	{
+		Player client = EnterParkedCar();
+		mgCar car = client.drivingCar;
+		Assert.True(client.isInCar && client.drivingCar == car && car.player == client);
+		Assert.Same(car.carCam, Game.s.cam);
+		Assert.False(client.soldier.bodyMesh.activeSelf);
+
+		Do("hold w 1");
+		Do("hold a 0.5");
+		Vector3 exit = car.tf.position - car.tf.right * 4 + Vector3.up * 2;
+		Do("press e");
+		Assert.False(client.isInCar);
+		Assert.Same(client.soldier, client.curEntity);
+		Assert.True(Vector3.Distance(exit, client.soldier.tf.position) < 0.5f);
+		Assert.Equal(0, client.soldier.tf.eulerAngles.x);
+		Assert.Equal(0, client.soldier.tf.eulerAngles.z);
+		Assert.Null(car.player);
+		Assert.DoesNotContain("txtSpeed", Screen());
+		Assert.True(CarManager.s.insertPlayer(car.netID, MatchTests.Other("blue", 2001).photonID));
+	}
+
+	[Fact]
+	public void TheSoldierDiesWithTheCarHeDrivesAndRespawnsOnFoot()
+	{
+		Player client = EnterParkedCar();
+		client.drivingCar.addHealth(-100, PlayerEntity.InjuryCause.Projectile);
+		Assert.False(client.isInCar || client.soldier.isAlive);
+		RunUntil(() => client.soldier.isAlive, 7, "respawn");
+		Assert.Same(client.soldier, client.curEntity);
 	}
 
 	[Fact]

@@ -84,11 +84,11 @@ namespace Zalritor
 			carCam.enabled = false;
 			Camera.main.transform.parent = transform;
 			// Exit spot is 4 units left, 2 up: car at (10,0,0) facing +Z gives (6,2,0).
-			client.tf.position = client.drivingCar.tf.position - client.drivingCar.tf.right * 4f + Vector3.up * 2f;
+			transform.position = client.drivingCar.tf.position - client.drivingCar.tf.right * 4f + Vector3.up * 2f;
 			// Keeps only yaw, so the player stands upright.
-			client.tf.localEulerAngles = new Vector3(0, client.tf.localEulerAngles.y, 0f);
+			transform.localEulerAngles = new Vector3(0, transform.localEulerAngles.y, 0f);
 			client.drivingCar.netcar.exitCar(client.drivingCar);
-			Game.s.showChildren(Game.s.speedometer, true);
+			Game.s.showChildren(Game.s.speedometer, false);
 
 			CarManager.s.exitPlayer(entryCar.netID, playerViewID);
 			Game.setCursor(false);

@@ -604,14 +604,14 @@ public class mgCar : PlayerEntity {
 		
 		// Player has died: (clear this player as driving this car until recreate() is called):
 		if(player.isClient) {
-
+			Player driver = player;	// leaving the car clears its player
 			if(g && player.drivingCar && player.canExitCar) {
 				player.soldier.driver.clientExitCar();
 			}
 			if (gun) gun.reset();
 			
-			if(player.curEntity.health > 0f)
-				player.curEntity.updateHealth(0f,deathCause);
+			if(driver.curEntity.health > 0f)
+				driver.curEntity.updateHealth(0f,deathCause);
 		}
 		
 		// Wheel exploder effect?
