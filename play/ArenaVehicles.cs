@@ -8,15 +8,15 @@ namespace Play
 	public static partial class Scenes
 	{
 		/// <summary>
-		/// The map's vehicles: a car and a jet parked by the red spawn, the sea east of the land
-		/// (x over 500) with a boat and the two carriers, a speed pad, the kill plane below, and the
-		/// speedometer on the camera.
+		/// The map's vehicles: a car and a jet parked by the red spawn, a boat on the shore of the
+		/// sea east of the land (x over 500), the two carriers, a speed pad, the kill plane below,
+		/// and the speedometer on the camera.
 		/// </summary>
 		static void ArenaVehicles(Game game)
 		{
-			Parked(Prefabs.Cars[0], new Vector3(10, 1.2f, -130));
-			Parked(Prefabs.Cars[3], new Vector3(-15, 1.2f, -130));
-			Parked(Prefabs.Cars[2], new Vector3(530, 0, -130));
+			Parked(Prefabs.Cars[0], new Vector3(10, 1.2f, -130), 0);
+			Parked(Prefabs.Cars[3], new Vector3(-15, 1.2f, -130), 0);
+			Parked(Prefabs.Cars[2], new Vector3(490, 1.2f, -90), 90);
 
 			GameObject water = B.Obj("Water", null, new Vector3(1000, 0, 0), typeof(MeshRenderer));
 			water.tag = "Water";
@@ -38,9 +38,9 @@ namespace Play
 			cd.txtAltitude = B.TextMesh("txtAltitude", dash.transform, new Vector3(0, 0.5f, 0));
 		}
 
-		static void Parked(GameObject prefab, Vector3 pos)
+		static void Parked(GameObject prefab, Vector3 pos, float yaw)
 		{
-			GameObject v = UnityEngine.Object.Instantiate(prefab, pos, Quaternion.identity);
+			GameObject v = UnityEngine.Object.Instantiate(prefab, pos, Quaternion.Euler(0, yaw, 0));
 			v.name = "Parked" + prefab.name;
 			v.GetComponent<mgCar>().isBuilt = true;
 			v.GetComponent<Rigidbody>().isKinematic = true;

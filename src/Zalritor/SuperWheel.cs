@@ -18,6 +18,7 @@ namespace Zalritor
         const float gripRate = 8f;
         const float castLift = 1f;
         const float maxGrip = 2f;
+        const float freewheelDrag = 0.02f;
 
         mgCar car;
         Rigidbody rb;
@@ -76,7 +77,13 @@ namespace Zalritor
             float share = rb.mass * gripRate / nWheels;
             Vector3 force = -side * Vector3.Dot(pointVel, side) * wheelCol.sidewaysFriction.stiffness * share;
             if (onGround)
-                force += fwd * (car.engineThrottle * wheelSpeedPerThrottle - Vector3.Dot(pointVel, fwd)) * wheelCol.forwardFriction.stiffness * share;
+            {
+                float wheelSpeed = car.engineThrottle * wheelSpeedPerThrottle;
+                float slip = wheelSpeed - Vector3.Dot(pointVel, fwd);
+                // The engine pulls toward its wheel speed; a car running ahead of it only freewheels against a light drag.
+                if (slip * wheelSpeed <= 0) slip *= freewheelDrag;
+                force += fwd * slip * wheelCol.forwardFriction.stiffness * share;
+            }
             rb.AddForceAtPosition(Vector3.ClampMagnitude(force, load * maxGrip), pos);
         }
 
