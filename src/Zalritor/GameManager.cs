@@ -445,10 +445,6 @@ namespace Zalritor {
 			g.client.assignTeam (chooseTeamName, true);
 			car = g.client.drivingCar;
 
-			if (car && car.carType == CarType.Jet) {
-				car.jetParams.aircraftCarrier.init (car);
-			}
-
 			if (Game.isSinglePlayer) {
 				//IS GuestPlayer Entity !!!
 				Transform spawnTF = new GameObject ("spawnTF").transform;
@@ -459,6 +455,10 @@ namespace Zalritor {
 				g.client.curEntity.initPos (spawnTF);
 			} else {
 				g.client.curEntity.initPos (null);
+			}
+
+			if (car && car.carType == CarType.Jet) {
+				car.jetParams.aircraftCarrier.init (car);
 			}
 			g.client.curEntity.stopFreezeMode ();
 
