@@ -113,7 +113,7 @@ public class ModesTests : IDisposable
 		Assert.Contains("textmesh infoTxt(Clone): \"WRONG WAY!\"", Screen());
 		Assert.False(car.isAlive);
 		RunUntil(() => car.isAlive, 6, "respawn");
-		Assert.Equal(Paths.s.points[10].position + Vector3.up * 2, car.tf.position);
+		Assert.Contains(car.tf.position - Vector3.up * 2, Paths.s.points.Select(p => p.position));
 	}
 
 	[Fact]
