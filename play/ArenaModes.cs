@@ -65,9 +65,11 @@ namespace Play
 			}
 			GameObject finish = B.Box("FinishBox", null, new Vector3(0, 2, -60), new Vector3(30, 6, 2), true);
 			game.finishBox = finish.AddComponent<FinishBox>();
-			B.Box("ResetCube", null, new Vector3(50, 2, 0), new Vector3(60, 6, 160), true);
+			B.Box("ResetCube", null, new Vector3(50, 2, 0), new Vector3(40, 6, 140), true);
 
 			GameManagerRace race = game.GetComponent<GameManagerRace>();
+			race.numBotLookAheadPathPoints = 2;
+			game.GetComponent<BotManager>().botCarNums = new[] { 1 };
 			race.startPositions = B.Obj("startPositions").transform;
 			for (int i = 0; i < 6; i++)
 				B.Obj("start" + i, race.startPositions, new Vector3(i % 2 == 0 ? -4 : 4, 1, -70 - i / 2 * 10));

@@ -36,14 +36,19 @@ public class ChatTests
 	[Fact]
 	public void WhileTheChatHasFocusKeysDoNothing()
 	{
-		MatchTests.JoinArena();
+		mgCar car = MatchTests.JoinArena().drivingCar;
 		InputField input = Find("inputChat").GetComponent<InputField>();
 		float volume = AudioListener.volume;
+		Vector3 start = car.tf.position;
 		input.isFocused = true;
 		Do("press m");
+		Do("hold w 1");
 		Assert.Equal(volume, AudioListener.volume);
+		Assert.True((car.tf.position - start).magnitude < 0.5f);
 		input.isFocused = false;
 		Do("press m");
+		Do("hold w 1");
 		Assert.NotEqual(volume, AudioListener.volume);
+		Assert.True((car.tf.position - start).magnitude > 5);
 	}
 }

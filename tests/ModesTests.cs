@@ -87,7 +87,7 @@ public class ModesTests : IDisposable
 	}
 
 	[Fact]
-	public void ALapCountsPastHalfThePathPoints()
+	public void LapsCountPastHalfThePathAndTheThirdFinishesTheRaceAfterTheBotAhead()
 	{
 		mgCar car = JoinRace();
 		Assert.Equal(GameObject.Find("start0").transform.position, car.spawnTF.position);
@@ -95,10 +95,19 @@ public class ModesTests : IDisposable
 		Drive(car, 0, 1);
 		Assert.Equal(1, car.curLap);
 		Drive(car, 1, 31);
-		Assert.Equal(2, car.curLap);
 		Assert.Contains("textmesh infoTxt(Clone): \"Lap 2 of 3\"", Screen());
 		Drive(car, 1, 31);
 		Assert.Contains("textmesh infoTxt(Clone): \"Final Lap!\"", Screen());
+
+		mgCar bot = BotManager.s.bots[0].drivingCar;
+		(bot.curLap, bot.cPathsMetCurLap) = (3, 20);
+		bot.tf.position = Paths.s.points[0].position;
+		Run(0.1f);
+		Assert.Contains("textmesh infoTxt(Clone): \"Bot 1 finished #1!\"", Screen());
+		Drive(car, 1, 31);
+		Assert.Equal((GameState.FinishRace, 2, 2), (Game.s.gameState, car.rankWon, car.player.rankWon));
+		RunUntil(() => Text("countdownTxt") == "Next Round In: 10 seconds...", 1, "results");
+		Assert.Equal((500, "1.", car.player.nickname), (car.player.xpEarned, Text("Text_Rank"), Text("Text_Name")));
 	}
 
 	[Theory]

@@ -64,6 +64,7 @@ namespace Zalritor
         {
             Transform tf = entity.tf;
             if (flyingAway) return tf.position + tf.forward * 100f + Vector3.up * 50f;
+            if (Game.playMode == PlayMode.Race) return Paths.s.points[entity.goalPathNum].position;
             bool enemyInRange = enemy != null && sqrDist(enemy) < shootRange * shootRange;
             if (Game.arenaMode == ArenaMode.CaptureTheFlag && !enemyInRange)
             {

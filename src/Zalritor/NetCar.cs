@@ -31,12 +31,19 @@ namespace Zalritor
             net.photonView.RPC(rpc, PhotonTargets.MasterClient, car.netID, net.photonView.viewID);
         }
 
+        /// <summary>The client crossed the finish line: the master client gives it its place (mgNetPlayer.RPCrankWon).</summary>
         public void rankWon()
         {
+            Player p = GetComponent<mgCar>().player;
+            p.netPlayer.photonView.RPC("RPCrankWon", PhotonTargets.MasterClient, p.photonID, Time.time - Game.s.startTime);
         }
 
+        /// <summary>A bot (on the master client) crossed the finish line: the next place.</summary>
         public void rankWonBot(int botPhotonID)
         {
+            Player bot = Game.s.otherPlayers.Find(p => p.photonID == botPhotonID);
+            bot.rankWon = bot.drivingCar.rankWon = ++Game.rankCount;
+            Game.s.inform(bot.nickname + " finished #" + bot.rankWon + "!", 4);
         }
     }
 }

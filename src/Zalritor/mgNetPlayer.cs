@@ -461,7 +461,7 @@ namespace Zalritor
 		}
 
 		
-		[PunRPC] private void RPCrankWon(string rankWonCarName, double elapsedTime){
+		[PunRPC] private void RPCrankWon(int rankWonCarName, double elapsedTime){
 			print ("MasterClient=> RPCrankWon: "+rankWonCarName+" ... elapsedTime:"+elapsedTime);
 			
 			if(elapsedTime < g.elapsedTime){ //Happens if a player has a high ping
@@ -498,7 +498,7 @@ namespace Zalritor
 			
 			mgCar rankPlayerCar = g.getPlayerWithPhotonID(rankWonCarPhotonID).drivingCar;
 			
-			rankPlayerCar.rankWon = rankNum;
+			rankPlayerCar.rankWon = rankPlayerCar.player.rankWon = rankNum;
 			rankPlayerCar.rankWonElapsedTime = elapsedTime;
 			
 			print ("---RPCrankWonInform-----------");
