@@ -11,7 +11,8 @@ public class LoginTests
 	internal static void Welcome()
 	{
 		Start("Splash");
-		RunUntil(() => Text("txtInfo") == "Welcome to Zalritor Arena !", 5, "welcome text");
+		// connecting shows the login form again (showWelcome), so forms are filled after it
+		RunUntil(() => Text("txtInfo") == "Welcome to Zalritor Arena !" && PhotonNetwork.connected, 5, "welcome text");
 	}
 
 	internal static void Submit(string login, string pass, string nickname = null)
