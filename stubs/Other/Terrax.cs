@@ -11,12 +11,8 @@ namespace Terrax
 		public void enterCar() { inCar = true; }
 	}
 
-	/// <summary>Base of the flight indicators: what they draw and whether they show.</summary>
-	public class Indicator : MonoBehaviour
-	{
-		public Texture2D[] textures = new Texture2D[0];
-		public bool visible = true;
-	}
+	/// <summary>Base of the flight indicators.</summary>
+	public class Indicator : MonoBehaviour { }
 
 	/// <summary>Marks a map made with Terrax's map maker.</summary>
 	public class UniCraft : MonoBehaviour { }

@@ -46,7 +46,6 @@ public class PhotonStream
 	}
 
 	public bool isWriting => writing;
-	public bool isReading => !writing;
 	public int Count => data.Count;
 
 	public void SendNext(object obj)

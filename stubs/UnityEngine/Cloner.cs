@@ -13,7 +13,7 @@ namespace UnityEngine
 	{
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Assembly stubs = typeof(Object).Assembly;
-		static readonly HashSet<string> bookkeeping = new HashSet<string> { "objName", "destroyed", "instanceId", "go", "awoken", "started", "coroutines", "children", "parentTF", "components", "isAsset", "keepOnLoad", "tf" };
+		static readonly HashSet<string> bookkeeping = new HashSet<string> { "objName", "destroyed", "instanceId", "go", "awoken", "started", "coroutines", "children", "parentTF", "components", "isAsset", "tf" };
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
 		public static Object Clone(Object original, Vector3? pos, Quaternion? rot, Transform parent)

@@ -13,13 +13,6 @@ namespace UnityEngine
 	public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public void Reset() { }
-	}
 	public class AsyncOperation : YieldInstruction { public virtual bool isDone { get; internal set; } public float progress => isDone ? 1f : 0f; }
 
 	public static class Time
@@ -28,22 +21,15 @@ namespace UnityEngine
 		internal static bool inFixed;
 		public static float time => inFixed ? fixedTimeNow : frameTime;
 		public static float fixedTime => fixedTimeNow;
-		public static float unscaledTime => frameTime;
-		public static float timeSinceLevelLoad => frameTime - Engine.levelLoadTime;
 		public static float deltaTime => inFixed ? fixedDeltaTime : Engine.FrameDelta;
-		public static float unscaledDeltaTime => Engine.FrameDelta;
-		public static float smoothDeltaTime => Engine.FrameDelta;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup => frameTime;
-		public static int frameCount => Engine.frame;
 	}
 
 	public static class Engine
 	{
 		public const float FrameDelta = 1f / 60f;
 		internal static int frame;
-		internal static float levelLoadTime;
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> running = new List<Coroutine>();
@@ -70,7 +56,6 @@ namespace UnityEngine
 		// ---------------- host API ----------------
 		public static void RegisterScene(string name, int buildIndex, Action build) => scenes[name] = (buildIndex, build);
 		public static string SceneNameAt(int index) => scenes.FirstOrDefault(s => s.Value.index == index).Key;
-		public static int SceneIndexOf(string name) => scenes.TryGetValue(name, out var s) ? s.index : -1;
 
 		/// <summary>GameObjects created inside the block are assets (prefabs): never updated or found, only instantiated.</summary>
 		public static IDisposable Assets() { assetDepth++; return new Scope(() => assetDepth--); }
@@ -82,7 +67,7 @@ namespace UnityEngine
 			objects.RemoveAll(o => !o.isAsset); behaviours.Clear(); running.Clear(); invokes.Clear(); toDestroy.Clear();
 			exceptions.Clear();
 			pendingScene = null; pendingAwake = null; assetDepth = 0; fixedAccumulator = 0;
-			frame = 0; Time.frameTime = 0; Time.fixedTimeNow = 0; levelLoadTime = 0;
+			frame = 0; Time.frameTime = 0; Time.fixedTimeNow = 0;
 			activeScene = ""; activeSceneIndex = -1;
 			OnReset?.Invoke();
 		}
@@ -90,11 +75,10 @@ namespace UnityEngine
 		public static void LoadScene(string name)
 		{
 			if (!scenes.TryGetValue(name, out var scene)) throw new ArgumentException("Scene '" + name + "' is not in the build list");
-			foreach (GameObject g in objects.Where(o => o.transform.parent == null && o.InScene && !o.keepOnLoad).ToArray()) DestroyNow(g);
+			foreach (GameObject g in objects.Where(o => o.transform.parent == null && o.InScene).ToArray()) DestroyNow(g);
 			toDestroy.RemoveAll(d => Object.IsNull(d.obj));
 			activeScene = name;
 			activeSceneIndex = scene.index;
-			levelLoadTime = Time.frameTime;
 			pendingAwake = new List<MonoBehaviour>();
 			try { scene.build(); }
 			finally

@@ -23,11 +23,10 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Vector3 mousePos, mouseDelta;
 		static float scroll;
 
-		static Input() { Engine.OnReset += () => { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePos = mouseDelta = Vector3.zero; scroll = 0; }; }
+		static Input() { Engine.OnReset += () => { held.Clear(); down.Clear(); up.Clear(); mousePos = mouseDelta = Vector3.zero; scroll = 0; }; }
 
 		// ---- host side ----
 		public static void SetKey(KeyCode k, bool pressed)
@@ -38,8 +37,6 @@ namespace UnityEngine
 		public static void SetMouseButton(int button, bool pressed) => SetKey(KeyCode.Mouse0 + button, pressed);
 		/// <summary>Moves the cursor; the move shows this frame on the Mouse X and Mouse Y axes.</summary>
 		public static void SetMousePosition(Vector3 p) { mouseDelta += p - mousePos; mousePos = p; }
-		/// <summary>Holds an axis at a value until set again (NaN releases it to the keys).</summary>
-		public static void SetAxis(string axis, float value) { if (float.IsNaN(value)) axes.Remove(axis); else axes[axis] = value; }
 		public static void SetScroll(float d) => scroll = d;
 		internal static void EndFrame() { down.Clear(); up.Clear(); mouseDelta = Vector3.zero; scroll = 0; }
 		internal static IEnumerable<Event> GuiEvents() => down.Where(k => k < KeyCode.Mouse0).Select(k => new Event { type = EventType.KeyDown, keyCode = k }).ToArray();
@@ -74,16 +71,13 @@ namespace UnityEngine
 		public static bool GetKeyUp(string name) => GetKeyUp(ToKeyCode(name));
 		public static bool GetMouseButton(int b) => held.Contains(KeyCode.Mouse0 + b);
 		public static bool GetMouseButtonDown(int b) => down.Contains(KeyCode.Mouse0 + b);
-		public static bool GetMouseButtonUp(int b) => up.Contains(KeyCode.Mouse0 + b);
 		public static bool anyKey => held.Count > 0;
 		public static bool anyKeyDown => down.Count > 0;
 		public static Vector3 mousePosition => mousePos;
-		public static Vector2 mouseScrollDelta => new Vector2(0, scroll);
 
 		/// <summary>Horizontal and Vertical follow A/D, W/S and the arrows; the mouse axes its moves.</summary>
 		public static float GetAxisRaw(string axis)
 		{
-			if (axes.TryGetValue(axis, out float v)) return v;
 			switch (axis)
 			{
 				case "Horizontal": return Pair(KeyCode.D, KeyCode.RightArrow, KeyCode.A, KeyCode.LeftArrow);
@@ -95,8 +89,6 @@ namespace UnityEngine
 			throw new ArgumentException("Input Axis " + axis + " is not setup.");
 		}
 		public static float GetAxis(string axis) => GetAxisRaw(axis);
-		public static bool GetButton(string b) => b == "Fire1" ? GetMouseButton(0) : b == "Jump" && GetKey(KeyCode.Space);
-		public static bool GetButtonDown(string b) => b == "Fire1" ? GetMouseButtonDown(0) : b == "Jump" && GetKeyDown(KeyCode.Space);
 		static float Pair(KeyCode p1, KeyCode p2, KeyCode n1, KeyCode n2) =>
 			(GetKey(p1) || GetKey(p2) ? 1f : 0f) - (GetKey(n1) || GetKey(n2) ? 1f : 0f);
 	}
@@ -126,22 +118,16 @@ namespace UnityEngine
 		public static bool fullScreen;
 		public static Resolution[] resolutions = new[] { R(1024, 768), R(1280, 720), R(1280, 1024), R(1366, 768), R(1600, 900), R(1920, 1080) };
 		static Resolution R(int w, int h) => new Resolution { width = w, height = h, refreshRate = 60 };
-		public static Resolution currentResolution => R(width, height);
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 		static Screen() { Engine.OnReset += () => { width = 1920; height = 1080; fullScreen = false; }; }
 	}
 
-	public enum RuntimePlatform { LinuxPlayer = 13, WebGLPlayer = 17 }
 
 	public static class Application
 	{
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => false;
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static int targetFrameRate = -1;
-		public static bool runInBackground;
-		public static string absoluteURL => "";
 		public static int loadedLevel => Engine.activeSceneIndex;
 		public static string loadedLevelName => Engine.activeScene;
 		public static string version => "1.0";
@@ -183,25 +169,18 @@ namespace UnityEngine
 		public static int GetInt(string key, int def = 0) => values.TryGetValue(key, out object v) && v is int i ? i : def;
 		public static float GetFloat(string key, float def = 0f) => values.TryGetValue(key, out object v) && v is float f ? f : def;
 		public static string GetString(string key, string def = "") => values.TryGetValue(key, out object v) && v is string s ? s : def;
-		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void DeleteKey(string key) { values.Remove(key); Save(); }
-		public static void DeleteAll() { values.Clear(); Save(); }
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
 		public static void Log(object message) => Console.WriteLine(message);
 		public static void Log(object message, Object context) => Log(message);
 		public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
 		public static void LogError(object message) => Console.WriteLine("Error: " + message);
 		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		/// <summary>The lines drawn this frame, for the host to show.</summary>
 		public static readonly List<(Vector3 start, Vector3 end, Color color)> lines = new List<(Vector3, Vector3, Color)>();
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) => lines.Add((start, end, color));
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) => lines.Add((start, start + dir, color));
 	}
 
 	public struct LayerMask
@@ -212,7 +191,6 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 		/// <summary>-1 for a name not in the project's layer list.</summary>
 		public static int NameToLayer(string n) => string.IsNullOrEmpty(n) ? -1 : Array.IndexOf(names, n);
-		public static string LayerToName(int l) => l >= 0 && l < names.Length ? names[l] : "";
 		public static int GetMask(params string[] layers) => layers.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | (1 << l));
 	}
 
@@ -244,7 +222,6 @@ namespace UnityEngine
 		public GUIStyleState normal = new GUIStyleState();
 		public int fontSize;
 		public TextAnchor alignment;
-		public bool wordWrap;
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other) { name = other.name; normal = new GUIStyleState { textColor = other.normal.textColor }; fontSize = other.fontSize; alignment = other.alignment; }
 	}
@@ -284,7 +261,6 @@ namespace UnityEngine.SceneManagement
 	{
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool isLoaded => true;
 	}
 	public static class SceneManager
 	{
@@ -292,6 +268,5 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
 		public static void LoadScene(int buildIndex) => Engine.RequestScene(Engine.SceneNameAt(buildIndex));
 		public static Scene GetActiveScene() => new Scene { name = Engine.activeScene, buildIndex = Engine.activeSceneIndex };
-		public static int sceneCountInBuildSettings => 3;
 	}
 }

@@ -61,7 +61,6 @@ namespace UnityEngine
 		public bool isDone => task.IsCompleted;
 		public string text => isDone ? task.Result.text : "";
 		public string error => isDone ? task.Result.error : null;
-		public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
 		public void Dispose() { }
 	}
 }
@@ -109,7 +108,6 @@ namespace UnityEngine.Networking
 		public bool isNetworkError => Result?.network ?? false;
 		public bool isHttpError => Result?.http ?? false;
 		public string error => Result?.error;
-		public long responseCode => Result?.code ?? 0;
 		public void Dispose() { }
 	}
 }

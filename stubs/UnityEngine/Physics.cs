@@ -9,8 +9,6 @@ namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
 
 	public class Rigidbody : Component
 	{
@@ -20,9 +18,6 @@ namespace UnityEngine
 		public bool useGravity = true;
 		public bool isKinematic = false;
 		public float maxAngularVelocity = 7f;
-		public RigidbodyInterpolation interpolation;
-		public CollisionDetectionMode collisionDetectionMode;
-		public bool detectCollisions = true;
 		Vector3 vel, angVel, force, torque, comLocal;
 		bool comSet;
 
@@ -32,10 +27,6 @@ namespace UnityEngine
 		public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-		public void MovePosition(Vector3 p) => transform.position = p;
-		public void MoveRotation(Quaternion r) => transform.rotation = r;
-		public void Sleep() { vel = angVel = Vector3.zero; }
-		public void WakeUp() { }
 
 		Vector3 LinearDelta(Vector3 f, ForceMode mode)
 		{
@@ -108,14 +99,12 @@ namespace UnityEngine
 		public Rigidbody rigidbody => collider?.attachedRigidbody;
 	}
 
-	public class PhysicMaterial : Object { public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness; }
 
 	public abstract class Collider : Component
 	{
 		internal bool enabledFlag = true;
 		public bool enabled { get => enabledFlag; set => enabledFlag = value; }
 		public bool isTrigger;
-		public PhysicMaterial material, sharedMaterial;
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		internal bool Live => !destroyed && enabledFlag && gameObject.activeInHierarchy && gameObject.InScene;
 
@@ -123,7 +112,6 @@ namespace UnityEngine
 		internal abstract bool Raycast(Ray ray, float maxDistance, out RaycastHit hit);
 		/// <summary>The point of this shape closest to p.</summary>
 		internal abstract Vector3 ClosestPointOnShape(Vector3 p);
-		public Vector3 ClosestPoint(Vector3 p) => ClosestPointOnShape(p);
 		public Bounds bounds { get { Vector3 c = ClosestPointOnShape(transform.position); return new Bounds(c, Vector3.zero); } }
 	}
 
@@ -322,7 +310,6 @@ namespace UnityEngine
 			if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); }
 			else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
 		}
-		public static bool GetIgnoreCollision(Collider a, Collider b) => ignored.Contains((a, b));
 
 		internal static bool Overlaps(Collider a, Collider b)
 		{

@@ -105,9 +105,6 @@ namespace UnityEngine
 		public Transform GetChild(int i) => children[i];
 		public int GetSiblingIndex() => parentTF == null ? 0 : parentTF.children.IndexOf(this);
 		public void SetSiblingIndex(int i) { if (parentTF == null) return; parentTF.children.Remove(this); parentTF.children.Insert(Mathf.Clamp(i, 0, parentTF.children.Count), this); }
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTF) if (t == p) return true; return false; }
 
 		public void SetParent(Transform newParent) => SetParent(newParent, true);
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -129,7 +126,6 @@ namespace UnityEngine
 				Engine.ActiveChanged(gameObject, gameObject.activeInHierarchy);
 		}
 		internal void SetParentRaw(Transform p) { parentTF?.children.Remove(this); parentTF = p; p?.children.Add(this); }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 
 		/// <summary>A direct child by name, or a path of names separated by '/'.</summary>
 		public Transform Find(string n)
@@ -144,14 +140,12 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string n) => Find(n);
 
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 	}
 
 	public class RectTransform : Transform
 	{
-		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 		public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
 	}

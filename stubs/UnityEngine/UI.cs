@@ -15,7 +15,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) => calls.Add(call);
 		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
-		public int listenerCount => calls.Count;
 		public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
 	}
 
@@ -36,22 +35,17 @@ namespace UnityEngine.EventSystems
 	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
 	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 
 	public class EventSystem : MonoBehaviour
 	{
 		public static EventSystem current { get; set; }
-		public GameObject currentSelectedGameObject { get; private set; }
-		public void SetSelectedGameObject(GameObject g) => currentSelectedGameObject = g;
 	}
 	public class BaseEventData { public BaseEventData(EventSystem es) { } }
 	public class PointerEventData : BaseEventData
 	{
 		public PointerEventData(EventSystem es) : base(es) { }
 		public Vector2 position;
-		public int clickCount = 1;
 	}
 	public class UIBehaviour : MonoBehaviour { }
 }
@@ -64,34 +58,27 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 	}
 	public class MaskableGraphic : Graphic { }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 	public class Text : MaskableGraphic
 	{
 		string value = "";
 		public string text { get => value; set => this.value = value ?? ""; }
 		public int fontSize = 14;
 		public TextAnchor alignment;
-		public FontStyle fontStyle;
 	}
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
 	}
-	public class RawImage : MaskableGraphic { public Texture texture; }
 
 	public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, ISelectHandler
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
 		public bool IsInteractable() => interactable && isActiveAndEnabled;
 		public virtual void OnSelect(BaseEventData eventData) { }
 		public virtual void OnPointerEnter(PointerEventData eventData) { }
 		public virtual void OnPointerExit(PointerEventData eventData) { }
-		public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -99,14 +86,6 @@ namespace UnityEngine.UI
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 		public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
-	}
-
-	public class Toggle : Selectable
-	{
-		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
-		bool on;
-		public ToggleEvent onValueChanged = new ToggleEvent();
-		public bool isOn { get => on; set { if (on != value) { on = value; onValueChanged.Invoke(on); } } }
 	}
 
 	public class Slider : Selectable
@@ -142,8 +121,6 @@ namespace UnityEngine.UI
 		}
 		/// <summary>Set by the host while the player is typing in this field.</summary>
 		public bool isFocused { get; set; }
-		public void ActivateInputField() => isFocused = true;
-		public void DeactivateInputField() => isFocused = false;
 	}
 }
 
