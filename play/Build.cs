@@ -92,7 +92,6 @@ namespace Play
 		public static AudioClip Clip(string name, float seconds = 1f) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
 		public static Texture2D Tex(string name) => new Texture2D(32, 32) { name = name };
 		public static Sprite Sprite(string name) => UnityEngine.Sprite.Create(Tex(name), new Rect(0, 0, 32, 32), Vector2.zero);
-		public static Material Mat(string name, Color color) => new Material((Shader)null) { name = name, color = color };
 
 		/// <summary>Sets a field the inspector would show, public or [SerializeField] private.</summary>
 		public static T Set<T>(this T target, string field, object value) where T : class
