@@ -34,7 +34,7 @@ namespace Play
 		}
 
 		/// <summary>
-		/// wait S | hold KEY S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | screen
+		/// wait S | hold KEY[+KEY...] S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | screen
 		/// </summary>
 		public static void Run(string line, TextWriter output)
 		{
@@ -47,10 +47,10 @@ namespace Play
 					break;
 				case "hold":
 					{
-						KeyCode k = Input.ToKeyCode(string.Join(" ", w.Skip(1).Take(w.Length - 2)));
-						Input.SetKey(k, true);
+						KeyCode[] keys = string.Join(" ", w.Skip(1).Take(w.Length - 2)).Split('+').Select(Input.ToKeyCode).ToArray();
+						foreach (KeyCode k in keys) Input.SetKey(k, true);
 						Engine.Run(F(w[w.Length - 1]));
-						Input.SetKey(k, false);
+						foreach (KeyCode k in keys) Input.SetKey(k, false);
 						Engine.Frame();
 						break;
 					}

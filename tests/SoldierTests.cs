@@ -71,6 +71,18 @@ public class SoldierTests
 	}
 
 	[Fact]
+	public void ShiftWithWRunsFurtherThanWalking()
+	{
+		PlayerEntity s = JoinAsSoldier().curEntity;
+		Place(s, new Vector3(-100, 0, 0));
+		Do("hold w 1");
+		float walked = s.tf.position.z;
+		Place(s, new Vector3(-100, 0, 0));
+		Do("hold w+left shift 1");
+		Assert.True(s.tf.position.z > walked * 1.5f, "ran " + s.tf.position.z + ", walked " + walked);
+	}
+
+	[Fact]
 	public void GunsChangeByKeysAndWheelAndTheGrenadeReverts()
 	{
 		Player me = JoinAsSoldier();
