@@ -34,7 +34,7 @@ namespace Play
 		}
 
 		/// <summary>
-		/// wait S | hold KEY[+KEY...] S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | screen
+		/// wait S | hold KEY[+KEY...] S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | hover OBJECT | screen
 		/// </summary>
 		public static void Run(string line, TextWriter output)
 		{
@@ -90,6 +90,10 @@ namespace Play
 					Click(Find(string.Join(" ", w.Skip(1))));
 					Engine.Frame();
 					break;
+				case "hover":
+					Hover(Find(string.Join(" ", w.Skip(1))));
+					Engine.Frame();
+					break;
 				case "screen":
 					ScreenPrint.Print(output);
 					break;
@@ -116,6 +120,22 @@ namespace Play
 			g.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			g.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 			g.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+		}
+
+		static GameObject hovered;
+
+		/// <summary>The pointer moves onto g: the object it was on gets OnPointerExit and OnMouseExit, g gets OnPointerEnter and OnMouseEnter.</summary>
+		static void Hover(GameObject g)
+		{
+			var e = new PointerEventData(EventSystem.current);
+			if (hovered != null)
+			{
+				foreach (IPointerExitHandler h in hovered.GetComponents<IPointerExitHandler>()) h.OnPointerExit(e);
+				hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+			}
+			hovered = g;
+			foreach (IPointerEnterHandler h in g.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(e);
+			g.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -41,6 +41,7 @@ namespace Play
 			B.Button("btnStart", lobby.transform, () => ads.loadChosenMap(), "Start");
 			B.Button("btnGarage", lobby.transform, () => MainMenu.s.loadLevel("Garage"), "Garage");
 			B.Button("btnLogout", lobby.transform, () => phpLogin.logout(), "Logout");
+			foreach (Button b in canvas.GetComponentsInChildren<Button>(true)) b.gameObject.AddComponent<ButtonHover>();
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System.IO;
 using Play;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Zalritor;
@@ -68,27 +67,25 @@ public class OptionsTests
 		Button btn = Find("btnLogin").GetComponent<Button>();
 		Text txt = Find("btnLogin-Text").GetComponent<Text>();
 		txt.color = Color.black;
-		ButtonHover hover = btn.gameObject.AddComponent<ButtonHover>();
 		Run(0.1f);
-		var e = new PointerEventData(EventSystem.current);
 
-		hover.OnPointerEnter(e);
+		Do("hover btnLogin");
 		Assert.Equal("Cursor-Hover", Cursor.current.name);
 		Assert.Equal(Color.white, txt.color);
 		Do("click btnLogin");
 		Assert.Null(Cursor.current);
 		Assert.Equal(Color.black, txt.color);
 
-		hover.cursorOffOnClick = false;
-		hover.OnPointerEnter(e);
+		btn.GetComponent<ButtonHover>().cursorOffOnClick = false;
+		Do("hover btnLogin");
 		Do("click btnLogin");
 		Assert.Equal("Cursor-Hover", Cursor.current.name);
-		hover.OnPointerExit(e);
+		Do("hover LoginPanel");
 		Assert.Null(Cursor.current);
 		Assert.Equal(Color.black, txt.color);
 
 		btn.interactable = false;
-		hover.OnPointerEnter(e);
+		Do("hover btnLogin");
 		Assert.Null(Cursor.current);
 		Assert.Equal(Color.black, txt.color);
 	}
@@ -113,9 +110,9 @@ public class OptionsTests
 			return;
 		}
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), mat.color);
-		link.SendMessage("OnMouseEnter");
+		Do("hover SponsorLink");
 		Assert.Equal(Color.white, mat.color);
-		link.SendMessage("OnMouseExit");
+		Do("hover LoginPanel");
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), mat.color);
 
 		var output = new StringWriter();
