@@ -34,7 +34,7 @@ namespace Play
 		}
 
 		/// <summary>
-		/// wait S | hold KEY[+KEY...] S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | hover OBJECT | screen
+		/// wait S | hold KEY[+KEY...] S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | hover OBJECT | where OBJECT | screen
 		/// </summary>
 		public static void Run(string line, TextWriter output)
 		{
@@ -94,6 +94,14 @@ namespace Play
 					Hover(Find(string.Join(" ", w.Skip(1))));
 					Engine.Frame();
 					break;
+				case "where":
+					{
+						string name = string.Join(" ", w.Skip(1));
+						GameObject g = Engine.AllSceneObjects().Where(o => o.name == name).OrderBy(o => !o.activeInHierarchy).FirstOrDefault()
+							?? throw new ArgumentException("no object named " + name);
+						output.WriteLine(name + " at " + V(g.transform.position) + " rot " + V(g.transform.eulerAngles) + (g.activeInHierarchy ? " active" : " inactive"));
+						break;
+					}
 				case "screen":
 					ScreenPrint.Print(output);
 					break;
@@ -103,6 +111,8 @@ namespace Play
 		}
 
 		static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+		static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", v.x, v.y, v.z);
 
 		static GameObject Find(string name) =>
 			Engine.AllSceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy)
