@@ -34,7 +34,7 @@ namespace Play
 		}
 
 		/// <summary>
-		/// wait S | hold KEY S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | screen
+		/// wait S | hold KEY[+KEY...] S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | hover OBJECT | where OBJECT | screen
 		/// </summary>
 		public static void Run(string line, TextWriter output)
 		{
@@ -47,10 +47,10 @@ namespace Play
 					break;
 				case "hold":
 					{
-						KeyCode k = Input.ToKeyCode(string.Join(" ", w.Skip(1).Take(w.Length - 2)));
-						Input.SetKey(k, true);
+						KeyCode[] keys = string.Join(" ", w.Skip(1).Take(w.Length - 2)).Split('+').Select(Input.ToKeyCode).ToArray();
+						foreach (KeyCode k in keys) Input.SetKey(k, true);
 						Engine.Run(F(w[w.Length - 1]));
-						Input.SetKey(k, false);
+						foreach (KeyCode k in keys) Input.SetKey(k, false);
 						Engine.Frame();
 						break;
 					}
@@ -90,6 +90,18 @@ namespace Play
 					Click(Find(string.Join(" ", w.Skip(1))));
 					Engine.Frame();
 					break;
+				case "hover":
+					Hover(Find(string.Join(" ", w.Skip(1))));
+					Engine.Frame();
+					break;
+				case "where":
+					{
+						string name = string.Join(" ", w.Skip(1));
+						GameObject g = Engine.AllSceneObjects().Where(o => o.name == name).OrderBy(o => !o.activeInHierarchy).FirstOrDefault()
+							?? throw new ArgumentException("no object named " + name);
+						output.WriteLine(name + " at " + V(g.transform.position) + " rot " + V(g.transform.eulerAngles) + (g.activeInHierarchy ? " active" : " inactive"));
+						break;
+					}
 				case "screen":
 					ScreenPrint.Print(output);
 					break;
@@ -99,6 +111,8 @@ namespace Play
 		}
 
 		static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+		static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", v.x, v.y, v.z);
 
 		static GameObject Find(string name) =>
 			Engine.AllSceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy)
@@ -116,6 +130,22 @@ namespace Play
 			g.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			g.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 			g.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+		}
+
+		static GameObject hovered;
+
+		/// <summary>The pointer moves onto g: the object it was on gets OnPointerExit and OnMouseExit, g gets OnPointerEnter and OnMouseEnter.</summary>
+		static void Hover(GameObject g)
+		{
+			var e = new PointerEventData(EventSystem.current);
+			if (hovered != null)
+			{
+				foreach (IPointerExitHandler h in hovered.GetComponents<IPointerExitHandler>()) h.OnPointerExit(e);
+				hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+			}
+			hovered = g;
+			foreach (IPointerEnterHandler h in g.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(e);
+			g.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
