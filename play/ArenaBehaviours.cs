@@ -44,15 +44,23 @@ namespace Play
 			Transform canvas = GameObject.Find("Canvas").transform;
 			foreach (Button b in canvas.GetComponentsInChildren<Button>(true)) b.gameObject.AddComponent<ButtonHover>();
 			GameObject options = B.Panel("OptionsPanel", canvas);
-			VolumeSlider("sliderMusic", options.transform, game.setMusicVol);
-			VolumeSlider("sliderSfx", options.transform, game.setSfxVol);
+			VolumeSlider("sliderMusic", options.transform, () => game.musicVol, game.setMusicVol);
+			VolumeSlider("sliderSfx", options.transform, () => game.sfxVol, game.setSfxVol);
 		}
 
-		static void VolumeSlider(string name, Transform parent, UnityEngine.Events.UnityAction<float> onChange)
+		static void VolumeSlider(string name, Transform parent, Func<float> gameValue, UnityEngine.Events.UnityAction<float> onChange)
 		{
 			Slider s = B.UI(name, parent).AddComponent<Slider>();
 			s.value = 1;
 			s.onValueChanged.AddListener(onChange);
+			s.StartCoroutine(TakeGameValue(s, gameValue));
+		}
+
+		/// <summary>The slider starts at the game's volume, read from the prefs by the game's Awake (after the build).</summary>
+		static System.Collections.IEnumerator TakeGameValue(Slider s, Func<float> gameValue)
+		{
+			yield return null;
+			s.value = gameValue();
 		}
 	}
 }

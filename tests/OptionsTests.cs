@@ -42,6 +42,12 @@ public class OptionsTests
 		Do("press w");
 		Run(0.6f);
 		Assert.Null(Find("InstructionsPanel"));
+
+		// the next start plays at the saved volumes and its sliders show them
+		Engine.LoadScene("Arena");
+		Run(0.1f);
+		foreach (string line in new[] { "audio Game: Music 0.30", "audio Ambient: Ambient 0.50", "slider sliderMusic: 0.30", "slider sliderSfx: 0.50" })
+			Assert.Contains(line, Screen());
 	}
 
 	[Theory]

@@ -452,6 +452,8 @@ namespace Zalritor {
             }
 
 
+            musicVol = PlayerPrefs.GetFloat("musicVol", musicVol);
+            sfxVol = PlayerPrefs.GetFloat("sfxVol", sfxVol);
             if (snd_music)
             {
                 if (!Application.isEditor || allowMusicInEditor)
