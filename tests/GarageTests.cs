@@ -32,7 +32,7 @@ public class GarageTests
 		Assert.Equal(1, PlayerPrefs.GetInt("gus.2.1"));
 		Do("click btnExit");
 		Run(0.1f);
-		Assert.Equal("Gus", Text("txtNickname"));
+		Assert.Equal(new[] { "Gus", "$400" }, new[] { Text("txtNickname"), Text("txtBucks") });
 	}
 
 	[Theory]

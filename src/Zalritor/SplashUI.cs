@@ -15,6 +15,8 @@ namespace Zalritor
 
         void Start()
         {
+            // The car the garage opens on, so that the bucks shown are the ones the garage shows.
+            if (Game.chosenCarNum == 0) Game.chosenCarNum = Mathf.Max(1, PlayerPrefs.GetInt("CarChoiceNum"));
             // Back from the garage or a match, still logged in.
             if (phpLogin.logged)
             {
@@ -39,7 +41,7 @@ namespace Zalritor
             txtNickname.text = phpLogin.formNickname;
             txtLevel.text = "Level " + phpLogin.curLevel;
             txtXP.text = "XP to next level: " + (phpLogin.xpNeeded - phpLogin.xp).commas();
-            txtBucks.text = "$" + phpLogin.totalMotorBucks.commas();
+            txtBucks.text = "$" + phpLogin.curMotorBucks.commas();
             txtRank.text = "Rank #" + phpLogin.curRank;
         }
 
