@@ -29,7 +29,7 @@ public class LoginTests
 	public void AccountIsCreatedLoggedOutLoggedInAgainAndStartsAMap()
 	{
 		Welcome();
-		Submit("ann", "pw1", "Annie");
+		Submit("ann", "pw1", "An~nie");
 		UntilLobby();
 		Assert.Equal(new[] { "Annie", "Level 0", "XP to next level: 100", "$500" },
 			new[] { Text("txtNickname"), Text("txtLevel"), Text("txtXP"), Text("txtBucks") });
