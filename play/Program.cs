@@ -34,7 +34,7 @@ namespace Play
 		}
 
 		/// <summary>
-		/// wait S | hold KEY[+KEY...] S | press KEY | mouse X Y | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | hover OBJECT | where OBJECT | screen
+		/// wait S | hold KEY[+KEY...] S | press KEY | mouse X Y [KEY[+KEY...]] | scroll D | type OBJECT TEXT | slide OBJECT V | click OBJECT | hover OBJECT | where OBJECT | screen
 		/// </summary>
 		public static void Run(string line, TextWriter output)
 		{
@@ -47,7 +47,7 @@ namespace Play
 					break;
 				case "hold":
 					{
-						KeyCode[] keys = string.Join(" ", w.Skip(1).Take(w.Length - 2)).Split('+').Select(Input.ToKeyCode).ToArray();
+						KeyCode[] keys = Keys(w.Skip(1).Take(w.Length - 2));
 						foreach (KeyCode k in keys) Input.SetKey(k, true);
 						Engine.Run(F(w[w.Length - 1]));
 						foreach (KeyCode k in keys) Input.SetKey(k, false);
@@ -64,9 +64,14 @@ namespace Play
 						break;
 					}
 				case "mouse":
-					Input.SetMousePosition(new Vector3(F(w[1]), F(w[2]), 0));
-					Engine.Frame();
-					break;
+					{
+						KeyCode[] keys = w.Length > 3 ? Keys(w.Skip(3)) : new KeyCode[0];
+						foreach (KeyCode k in keys) Input.SetKey(k, true);
+						Input.SetMousePosition(new Vector3(F(w[1]), F(w[2]), 0));
+						Engine.Frame();
+						foreach (KeyCode k in keys) Input.SetKey(k, false);
+						break;
+					}
 				case "scroll":
 					Input.SetScroll(F(w[1]));
 					Engine.Frame();
@@ -111,6 +116,9 @@ namespace Play
 		}
 
 		static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+		/// <summary>Key names joined by '+', e.g. "w+left shift".</summary>
+		static KeyCode[] Keys(System.Collections.Generic.IEnumerable<string> words) => string.Join(" ", words).Split('+').Select(Input.ToKeyCode).ToArray();
 
 		static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", v.x, v.y, v.z);
 
