@@ -37,6 +37,24 @@ namespace Play
 			vane.transform.localScale = new Vector3(2, 1, 1);
 			vane.AddComponent<TestTrans>().localDir = new Vector3(1, 0, 1);
 
+			// west of the red base, off the race track: a fragment tweening to its target, a crate
+			// the exploder blows up at start, and in race mode a snowboard gliding on (its Update
+			// frees the cursor every frame, which would take a soldier's locked aim; racers stay in their cars)
+			if (ArenaPlayMode == PlayMode.Race)
+			{
+				GameObject board = B.Obj("Snowboard", null, new Vector3(-40, 0.1f, -140), typeof(MeshRenderer), typeof(Rigidbody));
+				board.GetComponent<Rigidbody>().useGravity = false;
+				board.AddComponent<Snowboard>().Set("localFrict", new Vector3(0.9f, 0.9f, 0.98f)).Set("forwardForce", 1f)
+					.Set("steerX", 20f).Set("steerY", 0.05f).Set("steerZ", 30f);
+			}
+			TweenFragment fragment = B.Obj("TweenFragment", null, new Vector3(-60, 1, -120), typeof(MeshRenderer)).AddComponent<TweenFragment>();
+			fragment.TargetPos = B.Obj("TweenTarget", null, new Vector3(-60, 1, -130)).transform;
+			fragment.LerpTime = 10;
+			B.Obj("Exploder", null, new Vector3(-50, 0, -150)).AddComponent<Exploder.ExploderObject>().Force = 10;
+			GameObject crate = B.Box("Crate", null, new Vector3(-50, 1, -150), new Vector3(2, 2, 2));
+			crate.AddComponent<MeshRenderer>();
+			crate.AddComponent<QuickStart>();
+
 			GameObject sponsor = B.Box("SponsorLink", null, new Vector3(0, 6, -100), new Vector3(4, 1, 0.2f));
 			sponsor.AddComponent<MeshRenderer>();
 			sponsor.AddComponent(Type.GetType("Zalritor.BtnSponsorLink, Zalritor")).Set("btnTexture", B.Tex("Sponsor"));

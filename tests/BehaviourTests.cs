@@ -7,8 +7,10 @@ using Xunit;
 using static Harness;
 
 /// <summary>The scene behaviours, each attached to objects as a scene holds it.</summary>
-public class BehaviourTests
+public class BehaviourTests : System.IDisposable
 {
+	public void Dispose() => Scenes.ArenaModeArg("");
+
 	[Fact]
 	public void FireFlickersItsParticlesAndLightAndItsAudioIsFullFromHalfAlpha()
 	{
@@ -58,63 +60,57 @@ public class BehaviourTests
 		Assert.False(sign.GetComponent<Renderer>().enabled);
 	}
 
-	[Theory]
-	[InlineData(1f, 1f, 2f, 4.2f)]
-	[InlineData(0.5f, 0.9f, 1f, 3.8f)]
-	public void SnowboardPushesForwardAndScalesEachLocalAxisByItsFrictionEachStep(float fx, float fz, float vx, float vz)
+	/// <summary>The race Arena's snowboard, joined from the lobby, at rest facing +z with the cursor mid-screen.</summary>
+	static Transform Snowboard()
 	{
-		Start("Splash");
+		Scenes.ArenaModeArg("race");
+		MatchTests.LoadArena();
 		Input.SetMousePosition(new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
-		GameObject board = B.Obj("Snowboard", null, null, typeof(Rigidbody));
-		Rigidbody rb = board.GetComponent<Rigidbody>();
-		rb.useGravity = false;
-		rb.velocity = new Vector3(2, 0, 4);
-		board.AddComponent<Snowboard>().Set("localFrict", new Vector3(fx, 1, fz)).Set("forwardForce", 10f);
+		Transform board = Find("Snowboard").transform;
+		board.rotation = Quaternion.identity;
+		board.GetComponent<Rigidbody>().velocity = new Vector3(2, 0, 4);
+		return board;
+	}
+
+	[Fact]
+	public void SnowboardPushesForwardAndScalesEachLocalAxisByItsFrictionEachStep()
+	{
+		Rigidbody rb = Snowboard().GetComponent<Rigidbody>();
 		float t0 = Time.fixedTime;
 		RunUntil(() => Time.fixedTime > t0, 1, "a fixed step");
-		Assert.Equal(vx, rb.velocity.x, 4);
-		Assert.Equal(vz, rb.velocity.z, 4);
+		Assert.Equal(2 * 0.9f, rb.velocity.x, 4);
+		Assert.Equal(4 * 0.98f + 1 * 0.02f, rb.velocity.z, 4);
 	}
 
 	[Fact]
 	public void SnowboardSteersByTheCursorAndRollsAndPitchesWithTheCursorLocked()
 	{
-		Start("Splash");
-		Input.SetMousePosition(new Vector3(UnityEngine.Screen.width / 2f + 120, UnityEngine.Screen.height / 2f));
-		Transform board = B.Obj("Snowboard", null, null, typeof(Rigidbody)).transform;
-		board.GetComponent<Rigidbody>().useGravity = false;
-		board.gameObject.AddComponent<Snowboard>().Set("steerX", 0.6f);
-		Run(Engine.FrameDelta);
-		Assert.Equal(120 * Engine.FrameDelta * 0.4f, board.eulerAngles.y, 3);
+		Transform board = Snowboard();
+		Do("mouse 1080 540");
+		Assert.Equal(120 * Engine.FrameDelta * 0.05f, board.eulerAngles.y, 3);
 
-		Input.SetKey(KeyCode.Mouse1, true);
-		Run(Engine.FrameDelta);
+		// dragged with the right button held: rolls by the move's x, pitches by its y
 		Quaternion before = board.rotation;
-		Input.SetMousePosition(Input.mousePosition + new Vector3(50, 20));
-		Run(Engine.FrameDelta);
+		Do("mouse 1130 560 mouse1");
 		Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 		Vector3 turn = (Quaternion.Inverse(before) * board.rotation).eulerAngles;
-		Assert.Equal(360 - 5 * Engine.FrameDelta * 0.2f, turn.z, 3);
-		Assert.Equal(360 - 2 * Engine.FrameDelta * 0.6f, turn.x, 3);
-		Input.SetKey(KeyCode.Mouse1, false);
-		Run(Engine.FrameDelta);
+		Assert.Equal(360 - 5 * Engine.FrameDelta * 30, turn.z, 2);
+		Assert.Equal(360 - 2 * Engine.FrameDelta * 20, turn.x, 2);
+		Do("mouse 960 540");
 		Assert.Equal(CursorLockMode.None, Cursor.lockState);
 	}
 
 	[Fact]
 	public void TweenFragmentReachesItsTargetAlongTheLineAndStays()
 	{
-		Start("Splash");
-		Transform target = B.Obj("Target", null, new Vector3(10, 0, 0)).transform;
-		TweenFragment frag = B.Obj("Fragment").AddComponent<TweenFragment>();
-		frag.TargetPos = target;
-		frag.LerpTime = 1;
-		Run(0.3f);
-		Vector3 p = frag.transform.position;
-		Assert.True(p.x > 0 && p.x < 10 && p.y == 0 && p.z == 0, p.ToString());
-		RunUntil(() => frag.transform.position == target.position, 5, "the target");
+		MatchTests.LoadArena();
+		Transform frag = Find("TweenFragment").transform, target = Find("TweenTarget").transform;
+		Run(3);
+		Vector3 p = frag.position;
+		Assert.True(p.x == -60 && p.y == 1 && p.z < -120 && p.z > -130, p.ToString());
+		RunUntil(() => frag.position == target.position, 20, "the target");
 		Run(1);
-		Assert.Equal(target.position, frag.transform.position);
+		Assert.Equal(target.position, frag.position);
 	}
 
 	[Fact]
@@ -139,13 +135,11 @@ public class BehaviourTests
 	}
 
 	[Fact]
-	public void QuickStartExplodesItsObjectOnStart()
+	public void QuickStartExplodesItsCrateOnStartThroughTheScenesExploder()
 	{
-		Start("Splash");
-		GameObject crate = B.Obj("Crate", null, new Vector3(0, 2, 0));
-		crate.AddComponent<QuickStart>();
-		Run(Engine.FrameDelta);
-		Assert.False(crate.activeSelf);
+		MatchTests.LoadArena();
+		Assert.False(Engine.AllSceneObjects().Single(g => g.name == "Crate").activeSelf);
+		Assert.Single(Engine.AllSceneObjects(), g => g.name == "Exploder");
 		Assert.Equal(5, Engine.AllSceneObjects().Count(g => g.name == "Fragment"));
 	}
 
