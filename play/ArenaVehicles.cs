@@ -9,8 +9,8 @@ namespace Play
 	{
 		/// <summary>
 		/// The map's vehicles: a car and a jet parked by the red spawn, a boat on the shore of the
-		/// sea east of the land (x over 500), the two carriers, a speed pad, the kill plane below,
-		/// and the speedometer on the camera.
+		/// sea east of the land (x over 500) with its seabed 10 below the water line, the two carriers,
+		/// a speed pad, the kill plane below, and the speedometer on the camera.
 		/// </summary>
 		static void ArenaVehicles(Game game)
 		{
@@ -23,6 +23,7 @@ namespace Play
 			water.layer = LayerMask.NameToLayer("Water");
 			water.transform.localScale = new Vector3(1000, 1, 1000);
 			game.assignWaterY = water.transform;
+			B.Box("Seabed", null, new Vector3(1000, -10.5f, 0), new Vector3(1000, 1, 1000)).layer = LayerMask.NameToLayer("Ground");
 
 			Carrier(TeamName.Red, new Vector3(700, 0, -150));
 			Carrier(TeamName.Blue, new Vector3(700, 0, 150));

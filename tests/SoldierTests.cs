@@ -83,6 +83,22 @@ public class SoldierTests
 	}
 
 	[Fact]
+	public void ASoldierWhoLeavesTheBoatAtSeaSinksToTheSeabedAndStandsThere()
+	{
+		Player me = JoinAsSoldier();
+		Place(me.soldier, GameObject.Find("ParkedBoat").transform.position + new Vector3(-4, -1.2f, 0));
+		Do("press e");
+		Do("hold w 3");
+		Do("press e");
+		Assert.False(me.isInCar);
+		Assert.True(me.soldier.tf.position.x > 520);
+		RunUntil(() => me.soldier.character.isGrounded, 5, "ground under the sea");
+		Run(1);
+		Assert.True(me.soldier.isAlive && me.soldier.isOnWater);
+		Assert.Equal(-10, me.soldier.tf.position.y, 2);
+	}
+
+	[Fact]
 	public void GunsChangeByKeysAndWheelAndTheGrenadeReverts()
 	{
 		Player me = JoinAsSoldier();
