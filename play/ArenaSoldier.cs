@@ -7,7 +7,7 @@ namespace Play
 {
 	public static partial class Scenes
 	{
-		/// <summary>The map's props for soldiers: a tower with its ladder, the underwater tunnel.</summary>
+		/// <summary>The map's props for soldiers: a tower with its ladder.</summary>
 		static void ArenaSoldierProps(Game game)
 		{
 			B.Box("Tower", null, new Vector3(20, 5, -120), new Vector3(6, 10, 6)).layer = LayerMask.NameToLayer("Ground");
@@ -15,8 +15,6 @@ namespace Play
 			ladder.AddComponent<Ladder>().pivotTF = B.Obj("Pivot", ladder.transform, new Vector3(0, -5, 0)).transform;
 			B.Box("Base", ladder.transform, new Vector3(0, -4.5f, 0), new Vector3(1.2f, 1, 1.5f), true).AddComponent<TriggerEvent>();
 			B.Box("Top", ladder.transform, new Vector3(0, 5.2f, 0), new Vector3(1.2f, 1, 1.5f), true).AddComponent<TriggerEvent>();
-
-			B.Box("UnderwaterTunnel", null, new Vector3(-20, 1.5f, -120), new Vector3(4, 3, 12), true).AddComponent<UnderwaterTunnelZone>();
 		}
 	}
 }

@@ -9,8 +9,8 @@ namespace Play
 	{
 		/// <summary>
 		/// The map's vehicles: a car and a jet parked by the red spawn, a boat on the shore of the
-		/// sea east of the land (x over 500) with its seabed 10 below the water line, the two carriers,
-		/// a speed pad, the kill plane below, and the speedometer on the camera.
+		/// sea east of the land (x over 500) with its seabed 10 below the water line, the underwater
+		/// tunnel, the two carriers, a speed pad, the kill plane below, and the speedometer on the camera.
 		/// </summary>
 		static void ArenaVehicles(Game game)
 		{
@@ -24,6 +24,7 @@ namespace Play
 			water.transform.localScale = new Vector3(1000, 1, 1000);
 			game.assignWaterY = water.transform;
 			B.Box("Seabed", null, new Vector3(1000, -10.5f, 0), new Vector3(1000, 1, 1000)).layer = LayerMask.NameToLayer("Ground");
+			UnderwaterTunnel(new Vector3(500, 0, -220));
 
 			Carrier(TeamName.Red, new Vector3(700, 0, -150));
 			Carrier(TeamName.Blue, new Vector3(700, 0, 150));
@@ -37,6 +38,21 @@ namespace Play
 			cd.txtSpeed = B.TextMesh("txtSpeed", dash.transform, new Vector3(-1, 0, 0));
 			cd.txtTurbo = B.TextMesh("txtTurbo", dash.transform, new Vector3(1, 0, 0));
 			cd.txtAltitude = B.TextMesh("txtAltitude", dash.transform, new Vector3(0, 0.5f, 0));
+		}
+
+		/// <summary>
+		/// A road from the shore at entrance down a ramp to 6 below the water line and 100 on east,
+		/// ending over the seabed; the tunnel's zone holds the ramp and the road.
+		/// </summary>
+		static void UnderwaterTunnel(Vector3 entrance)
+		{
+			Vector3 slope = new Vector3(40, -6, 0);
+			GameObject ramp = B.Box("TunnelRamp", null, Vector3.zero, new Vector3(8, 1, slope.magnitude));
+			ramp.transform.rotation = Quaternion.LookRotation(slope);
+			ramp.transform.position = entrance + new Vector3(20, -3, 0) - ramp.transform.up * 0.5f;
+			ramp.layer = LayerMask.NameToLayer("Ground");
+			B.Box("TunnelRoad", null, entrance + new Vector3(90, -6.5f, 0), new Vector3(100, 1, 8)).layer = LayerMask.NameToLayer("Ground");
+			B.Box("UnderwaterTunnel", null, entrance + new Vector3(70, -3.5f, 0), new Vector3(140, 7, 8), true).AddComponent<UnderwaterTunnelZone>();
 		}
 
 		static void Parked(GameObject prefab, Vector3 pos, float yaw)

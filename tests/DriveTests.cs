@@ -102,6 +102,20 @@ public class DriveTests
 	}
 
 	[Fact]
+	public void ACarDrivesThroughTheUnderwaterTunnelThenDrownsLeavingItUnderWater()
+	{
+		mgCar car = Join(1);
+		SoldierTests.Place(car, new Vector3(480, 1, -220), Vector3.right);
+		Input.SetKey(KeyCode.W, true);
+		RunUntil(() => car.tf.position.x > 600, 8, "the tunnel's road");
+		Assert.True(car.insideUnderwaterTunnel && car.tf.position.y < -4);
+		Assert.Equal((4, 0, 100f), (car.wheelsOnGround, car.cOnWater, car.health));
+		RunUntil(() => car.cOnWater > 0, 3, "the sea past the tunnel");
+		Assert.False(car.insideUnderwaterTunnel);
+		RunUntil(() => !car.isAlive, 1, "drowned");
+	}
+
+	[Fact]
 	public void TheBoatsWakeStartsAt5GrowsFadesInThenOutAndGoes()
 	{
 		mgCar boat = Join(3);

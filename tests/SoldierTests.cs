@@ -62,10 +62,11 @@ public class SoldierTests
 		Assert.Equal(10, s.tf.position.y, 1);
 		Assert.False(me.soldier.onLadder);
 
-		Place(s, new Vector3(-20, 0, -120));
+		// on the tunnel's road under the sea, then on the seabed beside it
+		Place(s, new Vector3(600, -6, -220));
 		Run(0.1f);
 		Assert.True(s.insideUnderwaterTunnel);
-		Place(s, new Vector3(-30, 0, -120));
+		Place(s, new Vector3(600, -10, -240));
 		Run(0.1f);
 		Assert.False(s.insideUnderwaterTunnel);
 	}
