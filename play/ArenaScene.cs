@@ -24,7 +24,7 @@ namespace Play
 			go.AddComponent<GameAudio>();
 			ArenaMap(game);
 			ArenaVehicles(game);
-			ArenaSoldierProps(game);
+			if (ArenaPlayMode != PlayMode.Race) ArenaSoldierProps(game);
 			Hud();
 			ArenaBehaviours(game);
 			ArenaModes(game);

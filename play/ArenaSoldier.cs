@@ -7,7 +7,7 @@ namespace Play
 {
 	public static partial class Scenes
 	{
-		/// <summary>The map's props for soldiers: a tower with its ladder.</summary>
+		/// <summary>The map's props for soldiers: a tower with its ladder (not in race mode: a race map holds no soldier props).</summary>
 		static void ArenaSoldierProps(Game game)
 		{
 			B.Box("Tower", null, new Vector3(20, 5, -120), new Vector3(6, 10, 6)).layer = LayerMask.NameToLayer("Ground");

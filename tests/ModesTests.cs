@@ -110,6 +110,14 @@ public class ModesTests : IDisposable
 		Assert.Equal((500, "1.", car.player.nickname), (car.player.xpEarned, Text("Text_Rank"), Text("Text_Name")));
 	}
 
+	[Fact]
+	public void BotCarsRaceALapWithoutAnException()
+	{
+		JoinRace();
+		RunUntil(() => BotManager.s.bots.All(b => b.drivingCar.curLap > 1), 40, "every bot's first lap");
+		Assert.Empty(Engine.exceptions);
+	}
+
 	[Theory]
 	[InlineData(50, 2, 0)]     // the infield's ResetCube
 	[InlineData(60, 1, 400)]   // farther than maxDistToTrack
