@@ -62,10 +62,11 @@ public class SoldierTests
 		Assert.Equal(10, s.tf.position.y, 1);
 		Assert.False(me.soldier.onLadder);
 
-		Place(s, new Vector3(-20, 0, -120));
+		// on the tunnel's road under the sea, then on the seabed beside it
+		Place(s, new Vector3(600, -6, -220));
 		Run(0.1f);
 		Assert.True(s.insideUnderwaterTunnel);
-		Place(s, new Vector3(-30, 0, -120));
+		Place(s, new Vector3(600, -10, -240));
 		Run(0.1f);
 		Assert.False(s.insideUnderwaterTunnel);
 	}
@@ -80,6 +81,22 @@ public class SoldierTests
 		Place(s, new Vector3(-100, 0, 0));
 		Do("hold w+left shift 1");
 		Assert.True(s.tf.position.z > walked * 1.5f, "ran " + s.tf.position.z + ", walked " + walked);
+	}
+
+	[Fact]
+	public void ASoldierWhoLeavesTheBoatAtSeaSinksToTheSeabedAndStandsThere()
+	{
+		Player me = JoinAsSoldier();
+		Place(me.soldier, GameObject.Find("ParkedBoat").transform.position + new Vector3(-4, -1.2f, 0));
+		Do("press e");
+		Do("hold w 3");
+		Do("press e");
+		Assert.False(me.isInCar);
+		Assert.True(me.soldier.tf.position.x > 520);
+		RunUntil(() => me.soldier.character.isGrounded, 5, "ground under the sea");
+		Run(1);
+		Assert.True(me.soldier.isAlive && me.soldier.isOnWater);
+		Assert.Equal(-10, me.soldier.tf.position.y, 2);
 	}
 
 	[Fact]
