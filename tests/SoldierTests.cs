@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Zalritor;
@@ -68,6 +69,21 @@ public class SoldierTests
 		Place(s, new Vector3(-30, 0, -120));
 		Run(0.1f);
 		Assert.False(s.insideUnderwaterTunnel);
+	}
+
+	[Fact]
+	public void ASoldierWhoKeepsWalkingOrShootingIsNotLoggedOutAsInactive()
+	{
+		Player me = MatchTests.JoinArena("red", 0, 2);
+		MatchTests.Other("blue", 2001);	// a second human: no bots
+		float logoutAfter = (float)typeof(GameManager).GetField("inactivityLogout", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameManager.s);
+		foreach (string[] holds in new[] { new[] { "hold w 10", "hold s 10" }, new[] { "hold mouse0 20" } })
+		{
+			// idle until 5 s before the warning; the logout would come 10 s after it
+			me.timeOfLastActivity = Time.time - logoutAfter + 5;
+			foreach (string hold in holds) Do(hold);
+			Assert.NotNull(PhotonNetwork.room);
+		}
 	}
 
 	[Fact]

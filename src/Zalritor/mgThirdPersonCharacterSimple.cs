@@ -56,6 +56,7 @@ namespace Zalritor
         {
             Player player = soldier.player;
             if (player == null || !player.isClient || player.isInCar) return;
+            if (Input.anyKey) player.timeOfLastActivity = Time.time;
 
             bool typing = mgChat.s && mgChat.s.isFocused;
             inputVertical = typing ? 0f : Input.GetAxis("Vertical");
