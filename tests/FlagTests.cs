@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zalritor;
@@ -67,6 +68,18 @@ public class FlagTests
 		MoveTo(e, "spawnPos_red");
 		MoveTo(e, "baseTrig-red");
 		Assert.Equal(2, Game.s.teamRedFlags);
+	}
+
+	[Fact]
+	public void ABotCarryingTheFlagGetsItHomePastATeammateWalkingTheOtherWay()
+	{
+		SoldierTests.JoinAsSoldier();
+		PlayerEntity[] blues = BotManager.s.bots.Where(b => b.teamName == "blue").Select(b => b.curEntity).ToArray();
+		MoveTo(blues[0], "flag-red");
+		Assert.Same(Game.s.flagRed, blues[0].flagAttached);
+		SoldierTests.Place(blues[0], new Vector3(0, 0, 110));
+		SoldierTests.Place(blues[1], new Vector3(0, 0, 113), Vector3.back);
+		RunUntil(() => Game.s.teamBlueFlags == 1, 15, "the flag home");
 	}
 
 	[Fact]

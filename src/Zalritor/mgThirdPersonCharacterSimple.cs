@@ -92,8 +92,9 @@ namespace Zalritor
             {
                 float speed = walkSpeed * (inputIsSprinting ? sprintCoef : 1f) * (inputIsCrouching ? crouchCoef : 1f);
                 Vector3 walk = move * speed;
-                // Walls: no walking into a solid collider at knee height.
-                if (walk != Vector3.zero && Physics.Raycast(tf.position + Vector3.up * stepHeight, walk.normalized, out hit, bodyCol.radius + 0.3f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+                // Walls: no walking into a solid collider at knee height; other soldiers are passed.
+                if (walk != Vector3.zero && Physics.Raycast(tf.position + Vector3.up * stepHeight, walk.normalized, out hit, bodyCol.radius + 0.3f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)
+                    && !hit.collider.transform.root.GetComponent<mgSoldier>())
                     walk = Vector3.zero;
                 vel.x = walk.x;
                 vel.z = walk.z;
