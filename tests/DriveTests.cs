@@ -54,6 +54,15 @@ public class DriveTests
 	}
 
 	[Fact]
+	public void TheTurboSoundStopsOnReleaseAfterTheJuiceRanDry()
+	{
+		mgCar car = Join(1);
+		Do("hold left shift 4");
+		Assert.InRange(car.turboJuice, 0, 5);
+		Assert.False(Playing(car, car.carSound.turboSnd));
+	}
+
+	[Fact]
 	public void HeldSpaceJumpsFromTheGroundOnlyOncePerLock()
 	{
 		mgCar car = Join(1);

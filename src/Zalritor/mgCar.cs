@@ -1486,6 +1486,8 @@ public class mgCar : PlayerEntity {
 			}
 
 			if(turboJuice <= 0f) {
+				if(turboActive)
+					carSound.stopTurbo();
 				turboActive = false;
 				superTurboActive = false;
 			}
