@@ -186,6 +186,19 @@ public class DriveTests
 	}
 
 	[Fact]
+	public void EDoesNothingOnceTheSoldierWalkedAwayFromTheCarHeLeftRolling()
+	{
+		Player client = EnterParkedCar();
+		mgCar car = client.drivingCar;
+		Do("hold w 1.5");
+		Do("press e");
+		Do("hold s 3");
+		Assert.InRange(Vector3.Distance(car.tf.position, client.soldier.tf.position), 12, 100);
+		Do("press e");
+		Assert.False(client.isInCar);
+	}
+
+	[Fact]
 	public void TheSoldierDiesWithTheCarHeDrivesAndRespawnsOnFoot()
 	{
 		Player client = EnterParkedCar();

@@ -91,6 +91,7 @@ namespace Zalritor
 			Game.s.showChildren(Game.s.speedometer, false);
 
 			CarManager.s.exitPlayer(entryCar.netID, playerViewID);
+			entryCar = null;
 			Game.setCursor(false);
 		}
 
