@@ -54,6 +54,15 @@ public class DriveTests
 	}
 
 	[Fact]
+	public void TheTurboSoundStopsOnReleaseAfterTheJuiceRanDry()
+	{
+		mgCar car = Join(1);
+		Do("hold left shift 4");
+		Assert.InRange(car.turboJuice, 0, 5);
+		Assert.False(Playing(car, car.carSound.turboSnd));
+	}
+
+	[Fact]
 	public void HeldSpaceJumpsFromTheGroundOnlyOncePerLock()
 	{
 		mgCar car = Join(1);
@@ -188,6 +197,19 @@ public class DriveTests
 		Assert.Null(car.player);
 		Assert.DoesNotContain("txtSpeed", Screen());
 		Assert.True(CarManager.s.insertPlayer(car.netID, MatchTests.Other("blue", 2001).photonID));
+	}
+
+	[Fact]
+	public void EDoesNothingOnceTheSoldierWalkedAwayFromTheCarHeLeftRolling()
+	{
+		Player client = EnterParkedCar();
+		mgCar car = client.drivingCar;
+		Do("hold w 1.5");
+		Do("press e");
+		Do("hold s 3");
+		Assert.InRange(Vector3.Distance(car.tf.position, client.soldier.tf.position), 12, 100);
+		Do("press e");
+		Assert.False(client.isInCar);
 	}
 
 	[Fact]
