@@ -27,7 +27,11 @@ namespace Play
 			mgGun gun = soldier.AddComponent<mgGun>();
 			soldier.AddComponent<NavMeshAgent>();
 			soldier.AddComponent<NavMeshController>();
-			soldier.AddComponent<CarCam>().enabled = false;
+			CarCam cam = soldier.AddComponent<CarCam>();
+			cam.enabled = false;
+			cam.healthBar = B.Obj("CamHealthBar", soldier.transform, new Vector3(0, 2.2f, 0), typeof(MeshRenderer));
+			B.Obj("HealthGreen", cam.healthBar.transform, null, typeof(MeshRenderer));
+			cam.healthBar.SetActive(false);
 
 			GameObject holder = B.Obj("CamHolder", soldier.transform);
 			s.camPosNearTF = B.Obj("camPosNear", holder.transform, new Vector3(0, 1.6f, 0.1f)).transform;

@@ -101,6 +101,17 @@ public class SoldierTests
 	}
 
 	[Fact]
+	public void ASoldiersRoundEndsWithTheResultsAndTheNextRoundStarts()
+	{
+		JoinAsSoldier();
+		Game.s.teamRedFlags = 1;
+		Game.s.endRound();
+		RunUntil(() => Text("resultsMsgTxt") == "Team RED Wins! (x2 XP)", 1, "results");
+		RunUntil(() => Game.s.gameState == GameState.Battle, 12, "next round");
+		Assert.False(ResultsScreen.s.mainPanel.activeSelf);
+	}
+
+	[Fact]
 	public void ASoldierWhoKeepsWalkingOrShootingIsNotLoggedOutAsInactive()
 	{
 		Player me = MatchTests.JoinArena("red", 0, 2);
