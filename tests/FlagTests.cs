@@ -71,12 +71,16 @@ public class FlagTests
 	}
 
 	[Fact]
-	public void ABotCarryingTheFlagGetsItHomePastATeammateWalkingTheOtherWay()
+	public void ABotWalksToTheFlagAndGetsItHomePastATeammateWalkingTheOtherWay()
 	{
-		SoldierTests.JoinAsSoldier();
+		Player me = SoldierTests.JoinAsSoldier();
+		// no enemy in the blue bot's range: it goes for the flag
+		int far = 0;
+		foreach (Player red in BotManager.s.bots.Where(b => b.teamName == "red").Append(me))
+			SoldierTests.Place(red.curEntity, new Vector3(400, 0, far += 10));
 		PlayerEntity[] blues = BotManager.s.bots.Where(b => b.teamName == "blue").Select(b => b.curEntity).ToArray();
-		MoveTo(blues[0], "flag-red");
-		Assert.Same(Game.s.flagRed, blues[0].flagAttached);
+		SoldierTests.Place(blues[0], GameObject.Find("flag-red").transform.position + new Vector3(0, -2, 15));
+		RunUntil(() => blues[0].flagAttached == Game.s.flagRed, 10, "the flag grabbed");
 		SoldierTests.Place(blues[0], new Vector3(0, 0, 110));
 		SoldierTests.Place(blues[1], new Vector3(0, 0, 113), Vector3.back);
 		RunUntil(() => Game.s.teamBlueFlags == 1, 15, "the flag home");

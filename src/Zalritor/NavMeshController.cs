@@ -9,7 +9,7 @@ namespace Zalritor
     /// </summary>
     public class NavMeshController : MonoBehaviour
     {
-        public float stopDist = 2f;
+        public float stopDist = 1f;
 
         NavMeshAgent agent;
         mgThirdPersonCharacterSimple character;
