@@ -27,11 +27,7 @@ namespace Play
 			mgGun gun = soldier.AddComponent<mgGun>();
 			soldier.AddComponent<NavMeshAgent>();
 			soldier.AddComponent<NavMeshController>();
-			CarCam cam = soldier.AddComponent<CarCam>();
-			cam.enabled = false;
-			cam.healthBar = B.Obj("CamHealthBar", soldier.transform, new Vector3(0, 2.2f, 0), typeof(MeshRenderer));
-			B.Obj("HealthGreen", cam.healthBar.transform, null, typeof(MeshRenderer));
-			cam.healthBar.SetActive(false);
+			Cam(soldier, new Vector3(0, 2.2f, 0));
 
 			GameObject holder = B.Obj("CamHolder", soldier.transform);
 			s.camPosNearTF = B.Obj("camPosNear", holder.transform, new Vector3(0, 1.6f, 0.1f)).transform;

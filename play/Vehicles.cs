@@ -62,14 +62,21 @@ namespace Play
 			snd.splashSnd = B.Clip("Splash");
 			snd.explodeSnd = B.Clip("Explode");
 			car.AddComponent<NetCar>();
-			CarCam cam = car.AddComponent<CarCam>();
-			cam.enabled = false;
-			cam.healthBar = B.Obj("CamHealthBar", car.transform, new Vector3(0, 2, -1), typeof(MeshRenderer));
-			B.Obj("HealthGreen", cam.healthBar.transform, null, typeof(MeshRenderer));
-			cam.healthBar.SetActive(false);
+			CarCam cam = Cam(car, new Vector3(0, 2, -1));
 			cam.arrowPointer = B.Obj("ArrowPointer", car.transform, new Vector3(0, 2.5f, 0), typeof(MeshRenderer));
 			cam.arrowPointer.SetActive(false);
 			return car;
+		}
+
+		/// <summary>The follow camera of a car or soldier prefab (off until its player is the client), with the health bar that Game shows in battle.</summary>
+		static CarCam Cam(GameObject prefab, Vector3 healthBarPos)
+		{
+			CarCam cam = prefab.AddComponent<CarCam>();
+			cam.enabled = false;
+			cam.healthBar = B.Obj("CamHealthBar", prefab.transform, healthBarPos, typeof(MeshRenderer));
+			B.Obj("HealthGreen", cam.healthBar.transform, null, typeof(MeshRenderer));
+			cam.healthBar.SetActive(false);
+			return cam;
 		}
 	}
 }
