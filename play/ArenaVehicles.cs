@@ -9,7 +9,7 @@ namespace Play
 	{
 		/// <summary>
 		/// The map's vehicles: a car and a jet parked by the red spawn, a boat on the shore of the
-		/// sea east of the land (x over 500) with its seabed 10 below the water line, the underwater
+		/// sea east of the land (x over 500), the shore sloping down to the seabed 10 below the water line, the underwater
 		/// tunnel, the two carriers, a speed pad, the kill plane below, and the speedometer on the camera.
 		/// </summary>
 		static void ArenaVehicles(Game game)
@@ -24,6 +24,7 @@ namespace Play
 			water.transform.localScale = new Vector3(1000, 1, 1000);
 			game.assignWaterY = water.transform;
 			B.Box("Seabed", null, new Vector3(1000, -10.5f, 0), new Vector3(1000, 1, 1000)).layer = LayerMask.NameToLayer("Ground");
+			Ramp("Shore", new Vector3(500, 0, 0), new Vector3(50, -10, 0), 1000);
 			UnderwaterTunnel(new Vector3(500, 0, -220));
 
 			Carrier(TeamName.Red, new Vector3(700, 0, -150));
@@ -46,13 +47,18 @@ namespace Play
 		/// </summary>
 		static void UnderwaterTunnel(Vector3 entrance)
 		{
-			Vector3 slope = new Vector3(40, -6, 0);
-			GameObject ramp = B.Box("TunnelRamp", null, Vector3.zero, new Vector3(8, 1, slope.magnitude));
-			ramp.transform.rotation = Quaternion.LookRotation(slope);
-			ramp.transform.position = entrance + new Vector3(20, -3, 0) - ramp.transform.up * 0.5f;
-			ramp.layer = LayerMask.NameToLayer("Ground");
+			Ramp("TunnelRamp", entrance, new Vector3(40, -6, 0), 8);
 			B.Box("TunnelRoad", null, entrance + new Vector3(90, -6.5f, 0), new Vector3(100, 1, 8)).layer = LayerMask.NameToLayer("Ground");
 			B.Box("UnderwaterTunnel", null, entrance + new Vector3(70, -3.5f, 0), new Vector3(140, 7, 8), true).AddComponent<UnderwaterTunnelZone>();
+		}
+
+		/// <summary>Ground of the width whose top face runs from top down by slope: the shore to the seabed, the tunnel's ramp.</summary>
+		static void Ramp(string name, Vector3 top, Vector3 slope, float width)
+		{
+			GameObject ramp = B.Box(name, null, Vector3.zero, new Vector3(width, 1, slope.magnitude));
+			ramp.transform.rotation = Quaternion.LookRotation(slope);
+			ramp.transform.position = top + slope * 0.5f - ramp.transform.up * 0.5f;
+			ramp.layer = LayerMask.NameToLayer("Ground");
 		}
 
 		static void Parked(GameObject prefab, Vector3 pos, float yaw)

@@ -90,14 +90,29 @@ public class SoldierTests
 		Player me = JoinAsSoldier();
 		Place(me.soldier, GameObject.Find("ParkedBoat").transform.position + new Vector3(-4, -1.2f, 0));
 		Do("press e");
-		Do("hold w 3");
+		Do("hold w 4");
 		Do("press e");
 		Assert.False(me.isInCar);
-		Assert.True(me.soldier.tf.position.x > 520);
+		Assert.True(me.soldier.tf.position.x > 555);
 		RunUntil(() => me.soldier.character.isGrounded, 5, "ground under the sea");
 		Run(1);
 		Assert.True(me.soldier.isAlive && me.soldier.isOnWater);
 		Assert.Equal(-10, me.soldier.tf.position.y, 2);
+	}
+
+	[Fact]
+	public void FromTheSeabedTheSoldierAndABotWalkUpTheShoreOntoTheLand()
+	{
+		Player me = JoinAsSoldier();
+		Player bot = BotManager.s.bots.First(b => b.teamName == "red");
+		Place(me.soldier, new Vector3(560, -10, 0), -Vector3.right);
+		Place(bot.curEntity, new Vector3(560, -10, 140));
+		Do("hold w 20");
+		foreach (PlayerEntity e in new[] { me.curEntity, bot.curEntity })
+		{
+			Assert.True(e.tf.position.x < 495, "at " + e.tf.position);
+			Assert.Equal(0, e.tf.position.y, 2);
+		}
 	}
 
 	[Fact]
