@@ -116,6 +116,17 @@ public class SoldierTests
 	}
 
 	[Fact]
+	public void TwoBotsDroppedOnOneSpotWalkAtGroundHeight()
+	{
+		JoinAsSoldier();
+		PlayerEntity[] blues = BotManager.s.bots.Where(b => b.teamName == "blue").Select(b => b.curEntity).ToArray();
+		Place(blues[0], new Vector3(0, 0, 100));
+		Place(blues[1], new Vector3(0, 3, 100));
+		Run(3);
+		Assert.All(blues.Take(2), b => Assert.True(b.tf.position.z < 95 && Mathf.Abs(b.tf.position.y) < 0.01f, "at " + b.tf.position));
+	}
+
+	[Fact]
 	public void ASoldiersRoundEndsWithTheResultsAndTheNextRoundStarts()
 	{
 		JoinAsSoldier();

@@ -75,10 +75,12 @@ namespace Zalritor
             rb.angularVelocity = Vector3.zero;
             Vector3 vel = rb.velocity;
 
-            // Ground: a ray from step height down past this step's fall.
+            // Ground: the nearest hit of a ray from step height down past this step's fall; other soldiers are passed.
             float reach = stepHeight + Mathf.Max(0.1f, -vel.y * Time.fixedDeltaTime);
-            RaycastHit hit;
-            bool ground = Physics.Raycast(tf.position + Vector3.up * stepHeight, Vector3.down, out hit, reach + 0.05f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
+            RaycastHit hit = default;
+            bool ground = false;
+            foreach (RaycastHit h in Physics.RaycastAll(new Ray(tf.position + Vector3.up * stepHeight, Vector3.down), reach + 0.05f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+                if (!h.collider.transform.root.GetComponent<mgSoldier>() && (!ground || h.distance < hit.distance)) { hit = h; ground = true; }
             isGrounded = ground && vel.y <= 0.01f;
             // on a ladder the feet only stop at the ground, they are not pulled down to it
             if (isGrounded && (!soldier.onLadder || hit.distance < stepHeight))

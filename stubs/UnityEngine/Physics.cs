@@ -294,11 +294,11 @@ namespace UnityEngine
 			Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, q);
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
 			Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
 		{
 			var hits = new List<RaycastHit>();
 			foreach (Collider c in LiveColliders())
-				if (Accepts(c, layerMask, QueryTriggerInteraction.UseGlobal) && c.Raycast(ray, maxDistance, out RaycastHit h)) hits.Add(h);
+				if (Accepts(c, layerMask, q) && c.Raycast(ray, maxDistance, out RaycastHit h)) hits.Add(h);
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
 
