@@ -216,8 +216,11 @@ public class DriveTests
 	public void TheSoldierDiesWithTheCarHeDrivesAndRespawnsOnFoot()
 	{
 		Player client = EnterParkedCar();
-		client.drivingCar.addHealth(-100, PlayerEntity.InjuryCause.Projectile);
+		Player bot = BotManager.s.bots.First(b => b.isEnemy);
+		new GameObject().AddComponent<mgProjectile>().causeDamage(bot.curEntity, client.drivingCar, -100, Vector3.zero);
 		Assert.False(client.isInCar || client.soldier.isAlive);
+		Run(0.1f);
+		Assert.Contains("infoTxt(Clone): \"-100\"", Screen());
 		RunUntil(() => client.soldier.isAlive, 7, "respawn");
 		Assert.Same(client.soldier, client.curEntity);
 	}

@@ -78,8 +78,10 @@ namespace Zalritor
             }
             dmg = Mathf.RoundToInt(dmg * (1f + shooter.damageUpgrade * 0.1f));
             victim.assignRecentHitInfo(victim.tf.position + relativePos, velocity);
-            float done = shooter.player.doDamage(victim.player, dmg, relativePos);
-            if (done != 0 && (shooter.player.isClient || victim.player.isClient))
+            // a driver killed in a map vehicle leaves it: the vehicle's player is null after doDamage
+            Player target = victim.player;
+            float done = shooter.player.doDamage(target, dmg, relativePos);
+            if (done != 0 && (shooter.player.isClient || target.isClient))
                 g.informDmg(Mathf.RoundToInt(done), victim.tf.position + relativePos, victim.rb ? victim.rb.velocity : Vector3.zero);
         }
     }
