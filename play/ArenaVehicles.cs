@@ -9,8 +9,9 @@ namespace Play
 	{
 		/// <summary>
 		/// The map's vehicles: a car and a jet parked by the red spawn, a boat on the shore of the
-		/// sea east of the land (x over 500), the shore sloping down to the seabed 10 below the water line, the underwater
-		/// tunnel, the two carriers, a speed pad, the kill plane below, and the speedometer on the camera.
+		/// sea east of the land (x over 500), the shore sloping down to the seabed 10 below the water
+		/// line, the underwater tunnel, the two carriers, a speed pad, the kill plane below, and the
+		/// speedometer on the camera.
 		/// </summary>
 		static void ArenaVehicles(Game game)
 		{

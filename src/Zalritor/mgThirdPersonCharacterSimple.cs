@@ -75,12 +75,10 @@ namespace Zalritor
             rb.angularVelocity = Vector3.zero;
             Vector3 vel = rb.velocity;
 
-            // Ground: the nearest hit of a ray from step height down past this step's fall; other soldiers are passed.
+            // Ground: a ray from step height down past this step's fall.
             float reach = stepHeight + Mathf.Max(0.1f, -vel.y * Time.fixedDeltaTime);
-            RaycastHit hit = default;
-            bool ground = false;
-            foreach (RaycastHit h in Physics.RaycastAll(new Ray(tf.position + Vector3.up * stepHeight, Vector3.down), reach + 0.05f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
-                if (!h.collider.transform.root.GetComponent<mgSoldier>() && (!ground || h.distance < hit.distance)) { hit = h; ground = true; }
+            RaycastHit hit;
+            bool ground = SolidHit(Vector3.down, reach + 0.05f, out hit);
             isGrounded = ground && vel.y <= 0.01f;
             // on a ladder the feet only stop at the ground, they are not pulled down to it
             if (isGrounded && (!soldier.onLadder || hit.distance < stepHeight))
@@ -94,9 +92,8 @@ namespace Zalritor
             {
                 float speed = walkSpeed * (inputIsSprinting ? sprintCoef : 1f) * (inputIsCrouching ? crouchCoef : 1f);
                 Vector3 walk = move * speed;
-                // Walls: no walking into a solid collider at knee height; other soldiers are passed.
-                if (walk != Vector3.zero && Physics.Raycast(tf.position + Vector3.up * stepHeight, walk.normalized, out hit, bodyCol.radius + 0.3f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)
-                    && !hit.collider.transform.root.GetComponent<mgSoldier>())
+                // Walls: no walking into a solid collider at knee height.
+                if (walk != Vector3.zero && SolidHit(walk.normalized, bodyCol.radius + 0.3f, out hit))
                     walk = Vector3.zero;
                 vel.x = walk.x;
                 vel.z = walk.z;
@@ -112,6 +109,16 @@ namespace Zalritor
             if (soldier.onLadder) vel.y = 0f;
             rb.useGravity = !soldier.onLadder && !isGrounded;
             rb.velocity = vel;
+        }
+
+        /// <summary>The nearest hit of a ray from step height that is neither a trigger nor a soldier's body (soldiers pass each other).</summary>
+        bool SolidHit(Vector3 dir, float dist, out RaycastHit hit)
+        {
+            hit = default;
+            bool found = false;
+            foreach (RaycastHit h in Physics.RaycastAll(new Ray(tf.position + Vector3.up * stepHeight, dir), dist, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+                if (!h.collider.transform.root.GetComponent<mgSoldier>() && (!found || h.distance < hit.distance)) { hit = h; found = true; }
+            return found;
         }
     }
 }
