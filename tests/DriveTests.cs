@@ -142,6 +142,7 @@ public class DriveTests
 		Assert.InRange(mat.color.a, 0.3f, 0.4f);
 		Run(1.1f);
 		Assert.True(wake == null);
+		Assert.True(mat == null);
 	}
 
 	[Fact]
@@ -210,6 +211,8 @@ public class DriveTests
 		Assert.InRange(Vector3.Distance(car.tf.position, client.soldier.tf.position), 12, 100);
 		Do("press e");
 		Assert.False(client.isInCar);
+		Do("press mouse1"); // the right button rolls no car left without a driver
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]
@@ -219,6 +222,7 @@ public class DriveTests
 		Player bot = BotManager.s.bots.First(b => b.isEnemy);
 		new GameObject().AddComponent<mgProjectile>().causeDamage(bot.curEntity, client.drivingCar, -100, Vector3.zero);
 		Assert.False(client.isInCar || client.soldier.isAlive);
+		Assert.Equal(PlayerEntity.InjuryCause.Projectile, client.soldier.recentDeathCause);
 		Run(0.1f);
 		Assert.Contains("infoTxt(Clone): \"-100\"", Screen());
 		RunUntil(() => client.soldier.isAlive, 7, "respawn");

@@ -134,8 +134,8 @@ public class FlagTests
 		foreach (Transform row in ResultsScreen.s.playerResultsParentTF)
 			rows.Add(row.Find("Text_Rank").GetComponent<UnityEngine.UI.Text>().text + row.Find("Text_Name").GetComponent<UnityEngine.UI.Text>().text + " " + row.Find("Text_XP").GetComponent<UnityEngine.UI.Text>().text + (row.GetComponent<PulseImageColor>() ? " pulses" : ""));
 		Assert.Equal(new[] { "1.Unnamed 80", "2." + client.nickname + " 100 pulses", "3.Unnamed 60" }, rows);
-		var compare = new GameManager.PlayerCompare();
-		Assert.Equal(1, compare.Compare(client, client));
+		// a player compares equal to itself, as Array.Sort needs
+		Assert.Equal(0, new GameManager.PlayerCompare().Compare(client, client));
 	}
 
 	[Fact]

@@ -79,6 +79,27 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void ATeamChoosesItsEntityWhateverTheCaseOfItsName()
+	{
+		LoadArena();
+		Game.s.gameManager.assignEntityChoiceByTeamChoice = true;
+		Game.s.gameManager.startClient(TeamName.Blue.ToString()); // as the single player start passes it
+		Assert.Equal((1, "blue"), (Game.chosenCarNum, Game.s.client.teamName));
+	}
+
+	[Fact]
+	public void AnEntityNoPlayerIsInsertedInRunsAndGoesWithoutAnException()
+	{
+		JoinArena();
+		GameObject pickup = new GameObject("pickup", typeof(Rigidbody));
+		pickup.AddComponent<PlayerEntity>();
+		Run(0.5f);
+		Object.Destroy(pickup);
+		Run(0.1f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void PlayersAreFoundByPhotonAndActorIDButBotsNever()
 	{
 		Player client = JoinArena();
@@ -130,7 +151,7 @@ public class MatchTests
 		var list = new List<Player> { a, b, c };
 		list.Sort(new Player.PlayerCompareID());
 		Assert.Equal(new[] { b, c, a }, list);
-		Assert.Equal(1, new Player.PlayerCompareID().Compare(a, Other("red", 5)));
+		Assert.Equal(0, new Player.PlayerCompareID().Compare(a, a));
 	}
 
 	[Fact]

@@ -67,10 +67,11 @@ public class ModesTests : IDisposable
 		Assert.Equal(new[] { red, blue }, new[] { (int)PhotonNetwork.room.CustomProperties["redGoals"], (int)PhotonNetwork.room.CustomProperties["blueGoals"] });
 	}
 
-	static mgCar JoinRace()
+	static mgCar JoinRace(int carNum = 0)
 	{
 		Scenes.ArenaModeArg("race");
 		MatchTests.LoadArena();
+		if (carNum > 0) Game.chosenCarNum = carNum;
 		RunUntil(() => Game.s.gameState == GameState.Racing, 6, "race start");
 		return Game.s.client.drivingCar;
 	}
@@ -108,6 +109,35 @@ public class ModesTests : IDisposable
 		Assert.Equal((GameState.FinishRace, 2, 2), (Game.s.gameState, car.rankWon, car.player.rankWon));
 		RunUntil(() => Text("countdownTxt") == "Next Round In: 10 seconds...", 1, "results");
 		Assert.Equal((500, "1.", car.player.nickname), (car.player.xpEarned, Text("Text_Rank"), Text("Text_Name")));
+	}
+
+	[Fact]
+	public void TheRightButtonRollsTheClientsCarAloneAndABotLeavingTheCuttingZoneStepsAlongThePath()
+	{
+		mgCar car = JoinRace();
+		Input.SetKey(KeyCode.W, true);
+		Run(2);
+		Do("press mouse1");
+		Assert.Equal(new[] { true, false }, new[] { car.isStuntRolling, BotManager.s.bots.Any(b => b.drivingCar.isStuntRolling) });
+
+		mgCar bot = BotManager.s.bots[0].drivingCar;
+		GameObject zone = B.Box("AllowCutting", null, bot.tf.position, Vector3.one * 20, true);
+		Run(0.1f);
+		zone.transform.position += Vector3.up * 100;
+		Run(0.1f);
+		int from = bot.curPathNum;
+		bot.tf.position = Paths.s.points[from + 5].position;
+		Run(Engine.FrameDelta);
+		Assert.Equal(from + 1, bot.curPathNum);
+	}
+
+	[Fact]
+	public void ASoldierFrozenThroughTheRacesCountdownKeepsItsCamera()
+	{
+		JoinRace(2);
+		Run(1);
+		Assert.Same(Game.s.client.soldier.transform.Find("CamHolder"), Camera.main.transform.parent);
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]

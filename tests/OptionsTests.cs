@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Play;
 using UnityEngine;
 using UnityEngine.UI;
@@ -173,14 +174,22 @@ public class OptionsTests
 	[InlineData(0, 1920, 1080)]
 	[InlineData(1, 1280, 720)]
 	[InlineData(2, 1366, 768)]
-	public void FullScreenTakesTheSaved16by9ResolutionIndexPlusOneByDefaultTheLast(int saved, int width, int height)
+	[InlineData(9, 1920, 1080)]          // saved on a display with more modes
+	[InlineData(0, 1280, 1024, false)]   // a display with no 16:9 mode
+	public void FullScreenTakesTheSaved16by9ResolutionIndexPlusOneByDefaultTheLast(int saved, int width, int height, bool has16by9 = true)
 	{
 		Start();
+		Resolution[] modes = UnityEngine.Screen.resolutions;
+		if (!has16by9) UnityEngine.Screen.resolutions = modes.Where(r => r.width < r.height * 1.7f).ToArray();
 		if (saved > 0) PlayerPrefs.SetInt("ScreenResIndexPlusOne" + "Zalritor", saved);
-		Engine.LoadScene("Splash");
-		Game.s.applyPlayerPreferredScreenResolutionToFullScreen();
+		try
+		{
+			Engine.LoadScene("Splash");
+			Game.s.applyPlayerPreferredScreenResolutionToFullScreen();
+		}
+		finally { UnityEngine.Screen.resolutions = modes; }
 		Assert.Equal((width, height, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
-		Assert.Equal(saved > 0 ? saved : 4, PlayerPrefs.GetInt("ScreenResIndexPlusOne" + "Zalritor"));
+		Assert.Equal(saved > 0 ? saved : has16by9 ? 4 : 2, PlayerPrefs.GetInt("ScreenResIndexPlusOne" + "Zalritor"));
 	}
 
 	[Fact]

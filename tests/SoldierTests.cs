@@ -180,5 +180,11 @@ public class SoldierTests
 		Assert.Equal(2, inv.currentGunID);
 		Run(1.7f);
 		Assert.Equal("Pistol", Text("currentGunText"));
+
+		// with ten guns or more the keys 1 to 9 still choose
+		inv.guns = inv.guns.Concat(inv.guns).Concat(inv.guns).Concat(inv.guns).ToArray();
+		Do("press 2");
+		Assert.Equal(1, inv.currentGunID);
+		Assert.Empty(Engine.exceptions);
 	}
 }

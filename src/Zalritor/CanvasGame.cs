@@ -66,10 +66,9 @@ namespace Zalritor {
 				tVersion.text = "v"+Game.displayVersion;
 			txtClock.text = "";
 			
-			if (Game.fullscreenBtnEnabled && !Screen.fullScreen) {
-				bFullscreen.onClick.AddListener(() => {
-					setFullScreen ();});
-			} else
+			bFullscreen.onClick.AddListener(() => {
+				setFullScreen ();});
+			if (!Game.fullscreenBtnEnabled || Screen.fullScreen)
 				bFullscreen.gameObject.SetActive(false);
 			
 			// In team deathmatch the kill counters move into the flag counters' spots and the flag

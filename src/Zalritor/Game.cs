@@ -566,15 +566,18 @@ namespace Zalritor {
                     resolutions.Add(resolution);
             }
             screenResolutions = resolutions.ToArray();
+            // A display with no 16:9 modes offers all of its modes.
+            if (screenResolutions.Length == 0) screenResolutions = Screen.resolutions;
 
             // The key includes the game title, so builds with different titles keep separate
             // resolution choices.
             int playerPrefRes = PlayerPrefs.GetInt("ScreenResIndexPlusOne" + title);
             // A stored 0 means nothing is saved yet, since PlayerPrefs.GetInt returns 0 for a
             // missing key. The default is then the last filtered entry: with 4 resolutions the
-            // stored value is 4, which is index 3.
+            // stored value is 4, which is index 3. A choice saved on a display with more modes
+            // takes this display's last one, and stays saved.
             if (playerPrefRes == 0) setPlayerPreferredScreenResolutionIndex(screenResolutions.Length);
-            else playerPreferredScreenResolutionIndexPlusOne = playerPrefRes;
+            else playerPreferredScreenResolutionIndexPlusOne = Mathf.Min(playerPrefRes, screenResolutions.Length);
         }
 
         /// <summary>
@@ -590,8 +593,7 @@ namespace Zalritor {
         public void applyPlayerPreferredScreenResolutionToFullScreen()
         {
             // Converts the stored one-based choice back to an array index, so a stored 3 selects
-            // screenResolutions[2]. A stored value of 0 would give index -1, and a list with no
-            // 16:9 modes gives nothing valid to pick.
+            // screenResolutions[2]. InitScreenResolutions keeps it between 1 and the list's length.
             Screen.SetResolution(s.screenResolutions[playerPreferredScreenResolutionIndexPlusOne - 1].width, s.screenResolutions[playerPreferredScreenResolutionIndexPlusOne - 1].height, true);
         }
 

@@ -402,7 +402,7 @@ namespace Zalritor {
 		public virtual void startClient(string chooseTeamName){
 
 			if (assignEntityChoiceByTeamChoice || (!g.hasGarage && Game.chosenCarNum == 0)) {
-				Game.chosenCarNum = (chooseTeamName == "blue") ? 1 : 2;
+				Game.chosenCarNum = (chooseTeamName.ToLower () == "blue") ? 1 : 2;
 			}
 			if (Game.chosenCarNum == 0)
 				Game.chosenCarNum = Mathf.Max (1, PlayerPrefs.GetInt ("CarChoiceNum"));
@@ -906,6 +906,7 @@ namespace Zalritor {
 				phpLogin.initXP = phpLogin.curXP;
 				g.informBottom ("...Please Wait...", 2f);
 			}
+			www.Dispose ();
 			savingData = false;
 			print ("DONE!  savingData="+savingData);
 		}
@@ -1324,7 +1325,7 @@ namespace Zalritor {
 			public override int Compare(Player playerX, Player playerY){
 				int diff = playerY.getXPearned () - playerX.getXPearned ();
 				if (diff == 0)
-					return 1;
+					return 0;
 				return diff;
 			}
 		}

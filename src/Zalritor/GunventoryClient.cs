@@ -128,10 +128,10 @@ namespace Zalritor
                 else
                 {
 
-                    // Checks the number keys 1 up to the larger of the gun count and 9; a key past
-                    // the last gun yields an index rejected by the range check below.
+                    // Checks the number keys 1 up to the smaller of the gun count and 9, the
+                    // highest number key.
                     for (int n = 1;
-                             n <= mgExtensions.Max(guns.Length, 9);
+                             n <= mgExtensions.Min(guns.Length, 9);
                              ++n)
                     {
                         if (Input.GetKeyDown("" + n))

@@ -682,7 +682,7 @@ namespace Zalritor
         public class PlayerCompareID : Comparer<Player>
         {
             /// <summary>
-            /// Sorts highest photonID first. Equal IDs return 1, never 0.
+            /// Sorts highest photonID first. Equal IDs return 0.
             /// </summary>
             public override int Compare(Player playerX, Player playerY)
             {
@@ -692,8 +692,6 @@ namespace Zalritor
                 {
                     int result = intY - intX;
 
-                    if (result == 0)
-                        result = 1;
                     return result;
                 }
                 else

@@ -297,7 +297,7 @@ namespace Zalritor
 			else
 			{
                 // A fresh transform is created even when a scene spawn is found later, in which
-                // case it is replaced and left unused.
+                // case it is replaced and destroyed.
                 spawnTF = new GameObject("spawnPos"+tf.name).transform;   
 				
 				if (Game.playMode==PlayMode.Arena)
@@ -322,16 +322,19 @@ namespace Zalritor
 					}
 					else
 					{			
+						Destroy(spawnTF.gameObject);
 						spawnTF = GameObject.Find ("spawnPos_"+player.teamName).transform;
 					}
 				}			
 				else if (Game.playMode == PlayMode.Race)
 				{
+					Destroy(spawnTF.gameObject);
 					spawnTF = GameManagerRace.s.getStartTF();
 				}
 				
 				else 
 				{
+					Destroy(spawnTF.gameObject);
 					spawnTF = GameObject.Find("spawnPos_").transform;
 				}
 			}
@@ -400,9 +403,7 @@ namespace Zalritor
 		public void updateHealth(float newHealth, InjuryCause injuryCause = InjuryCause.None)
 		{
 
-			// injuryCause is not forwarded, so a lethal update through this path explodes with
-			// InjuryCause.None.
-			if (newHealth != health) addHealth(newHealth - health);
+			if (newHealth != health) addHealth(newHealth - health, injuryCause);
 			
 		}
 		
@@ -482,9 +483,10 @@ namespace Zalritor
 			
 		}
 
-        private void onDestroy()
+        private void OnDestroy()
         {
-			if (g.hasPlanet)
+			// g is set by init; an entity never inited was never added to the planet.
+			if (g && g.hasPlanet)
 			{
 				g.planet.removeRigidbody(rb);
 			}
@@ -769,6 +771,7 @@ namespace Zalritor
 		Vector3 prevPos;
 
         protected virtual void FixedUpdate() {
+            if (player == null) return;
             if (player.cFreezeMode > 0) {
                 rb.velocity = Vector3.zero;
                 rb.angularVelocity = Vector3.zero;
@@ -826,11 +829,12 @@ namespace Zalritor
                     return;
                 }
             }
-            else optimized = false;
+            optimized = false;
 
         }
 
 		protected virtual void Update() {
+			if (player == null) return;
 			// An entity that is not the player's current one, for example while driving a car, is
 			// kept glued to the current entity's pose.
 			if (player.curEntity != this) {

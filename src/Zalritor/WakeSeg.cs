@@ -76,5 +76,11 @@ namespace Zalritor
             if (timeAlive > timeout)
                 Destroy(gameObject);
         }
+
+        void OnDestroy()
+        {
+            // renderer.material made this segment its own copy of the material.
+            Destroy(renderer.material);
+        }
     }
 }

@@ -533,6 +533,7 @@ public class mgCar : PlayerEntity {
 		if(passengers.Count == 0)
 			return;
 		foreach(Player passenger in passengers) {
+			rb.mass -= passenger.curEntity.rb.mass;
 			IPassenger passSoldier = passenger.GetComponent<IPassenger>();
 			passSoldier.jumpOutOfHoldZone(false);
 			if(alsoDestroyObj) {
@@ -906,7 +907,7 @@ public class mgCar : PlayerEntity {
 		// Cars of disconnected players skip trigger handling.
 		if(player == null) return;	// if car belonged to disconnected player, it is then scheduled to this collision event should not occur.
 		
-		if(player.isClient) {
+		if(player.isClient || player.isBot) {
 			if(col.name == "AllowCutting") {
 				insideAllowCutting = false;
 				return;
@@ -937,6 +938,7 @@ public class mgCar : PlayerEntity {
 				// ENTER Victim Escape Zone
 				if(col.name == "VictimEscapeZone") {
 					foreach(Player pass in passengers) {
+						rb.mass -= pass.curEntity.rb.mass;
 						pass.GetComponent<Victim>().enterEscapeZone(false);
 					}
 					passengers = new List<Player>();
@@ -1035,11 +1037,9 @@ public class mgCar : PlayerEntity {
 					goalPathNum = totalPaths-1;
 				}
 			}
-			// A one-point advance adds 2 to cPathsMetCurLap (the increment plus the difference). A
-			// jump from 10 to 13 adds 4. FinishBox compares this count against half the point
-			// count.
+			// A one-point advance adds 1 to cPathsMetCurLap. A jump from 10 to 13 adds 3.
+			// FinishBox compares this count against half the point count.
 			if(newPathNum > curPathNum) {
-				cPathsMetCurLap++;
 				cPathsMetCurLap += newPathNum - curPathNum;	// in case player skips ahead from heavy frame loss
 			}
 		}
@@ -1064,7 +1064,7 @@ public class mgCar : PlayerEntity {
 			
 			// Leaving the track by more than maxDistToTrack kills the local player outside free
 			// roam.
-			if(player.isClient && Game.chosenPhase != Game.kPhaseFreeRoam && distToCurPoint > Game.maxDistToTrack && distToCurPoint > Game.maxDistToTrack) {
+			if(player.isClient && Game.chosenPhase != Game.kPhaseFreeRoam && distToCurPoint > Game.maxDistToTrack && distToNextPoint > Game.maxDistToTrack) {
 				print("Too Far From Track!  Wrong Way!   distToCurPoint:"+distToCurPoint+"    isPlayer="+player.isClient);
 				wrongWay();
 			}
@@ -1231,10 +1231,11 @@ public class mgCar : PlayerEntity {
 	}
 	
 	/// <summary>
-	/// Input is read here. The roll force waits for the next FixedUpdate through pressingRoll.
+	/// The client's input is read here. The roll force waits for the next FixedUpdate through
+	/// pressingRoll.
 	/// </summary>
 	void LateUpdate() {
-		if(rollStuntEnabled) {
+		if(rollStuntEnabled && player != null && player.isClient) {
 			checkRollStatus();
 		}
 	}

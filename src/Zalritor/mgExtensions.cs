@@ -8,9 +8,9 @@ namespace Zalritor
     /// </summary>
     public static class mgExtensions
     {
-        public static int Max(int a, int b)
+        public static int Min(int a, int b)
         {
-            return a > b ? a : b;
+            return a < b ? a : b;
         }
 
         /// <summary>

@@ -410,8 +410,8 @@ namespace Zalritor
 					print ("This might be a CHEATER! (IGNORING)");
 					return;
 				}
-				timeSinceLastFlagWon = Time.time;
 			}
+			timeSinceLastFlagWon = Time.time;
 			PlayerEntity winnerEnt = g.getPlayerWithPhotonID(winningCarPhotonID).curEntity;
 			
 			
@@ -947,7 +947,7 @@ namespace Zalritor
 		{
 			if(prevMasterTouchTime > info.timestamp)
 			{
-				db.p("OOPS!  This message is old:  "+(prevTouchBallTime - info.timestamp));
+				db.p("OOPS!  This message is old:  "+(prevMasterTouchTime - info.timestamp));
 				return;
 				
 			}

@@ -448,13 +448,13 @@ namespace Zalritor
         protected override void FixedUpdate()
         {
             if (player == null) return;
-            // While dead the body is held still and the client camera detaches, backs off and
-            // slowly rises over the ragdoll.
+            // While dead or frozen the body is held still. Dead, not frozen, the client camera
+            // detaches, backs off and slowly rises over the ragdoll.
             if (!isAlive)
             {
                 rb.velocity = Vector3.zero;
 
-                if (player.isClient)
+                if (player.isClient && player.cFreezeMode == 0)
                 {
                     float y = camTF.position.y;
                     float moveUpSpeed = 1.5f;
@@ -585,7 +585,7 @@ namespace Zalritor
 
 
             gunventory.currentGun.gameObject.SetActive(true);
-            CanvasGame.s.centeredReticle.SetActive(true);
+            if (player.isClient) CanvasGame.s.centeredReticle.SetActive(true);
         }
 
         public void parachuteSpawn()

@@ -307,7 +307,7 @@ namespace Zalritor
                         if(pTrimNickname.Length<3){
                             // Nicknames shorter than 3 characters after trimming are padded with
                             // dashes, e.g. "Al" becomes "-Al-".
-                            pTrimNickname = "-" + assignNickname + "-";
+                            pTrimNickname = "-" + pTrimNickname + "-";
                         }
                         formNickname = pTrimNickname;
                         PlayerPrefs.SetString("nickname", pTrimNickname); 
@@ -444,6 +444,7 @@ namespace Zalritor
                         splashUI.updateUI();
                         splashUI.showLobby();
                     }
+                    www.Dispose();
                     yield break;
                 }
                 
@@ -590,6 +591,7 @@ namespace Zalritor
             yield return www.SendWebRequest(); 
             if(www.hasError()) {
                 print(www.error);
+                www.Dispose();
                 yield break;
             }else{
                 // The reply must be a bare integer, or int.Parse throws.
@@ -655,6 +657,7 @@ namespace Zalritor
                 if(curMotorBucks<0){
                     print("RESETTING UPGRADES!");
                     resetCurUpgrades();
+                    curMotorBucks = totalMotorBucks;
                 }
             }
             
@@ -740,6 +743,7 @@ namespace Zalritor
             if(www.hasError()) {
                 print("countryCode DB ERROR:" + www.error + ":" + www.text());
             }
+            www.Dispose();
         }
     }//phpLogin
 }

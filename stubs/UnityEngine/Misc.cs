@@ -59,7 +59,8 @@ namespace UnityEngine
 				case "left": return KeyCode.LeftArrow;
 				case "right": return KeyCode.RightArrow;
 			}
-			return Enum.TryParse(name, true, out KeyCode k) ? k : throw new ArgumentException("Input Key named: " + name + " is unknown");
+			// a number is no key's name (Enum.TryParse would take "10" as the value 10)
+			return !char.IsDigit(name[0]) && Enum.TryParse(name, true, out KeyCode k) ? k : throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 
 		// ---- game side ----
