@@ -297,8 +297,9 @@ namespace Zalritor
 			else
 			{
                 // A fresh transform is created even when a scene spawn is found later, in which
-                // case it is replaced and destroyed.
+                // case it is replaced and destroyed below.
                 spawnTF = new GameObject("spawnPos"+tf.name).transform;   
+                Transform freshSpawnTF = spawnTF;
 				
 				if (Game.playMode==PlayMode.Arena)
 				{
@@ -322,21 +323,19 @@ namespace Zalritor
 					}
 					else
 					{			
-						Destroy(spawnTF.gameObject);
 						spawnTF = GameObject.Find ("spawnPos_"+player.teamName).transform;
 					}
 				}			
 				else if (Game.playMode == PlayMode.Race)
 				{
-					Destroy(spawnTF.gameObject);
 					spawnTF = GameManagerRace.s.getStartTF();
 				}
 				
 				else 
 				{
-					Destroy(spawnTF.gameObject);
 					spawnTF = GameObject.Find("spawnPos_").transform;
 				}
+				if (spawnTF != freshSpawnTF) Destroy(freshSpawnTF.gameObject);
 			}
 			
 			
