@@ -105,7 +105,7 @@ namespace Zalritor {
 		void startChooseTeam(){
 			byte redCount = 0;
 			byte blueCount = 0;
-			string balancedFluctuation = "";
+			string smallerTeam = "";
 
 			Game.setCursor (true);
 
@@ -122,12 +122,12 @@ namespace Zalritor {
 			if (Mathf.Abs (redCount - blueCount) == 0) {
 				CanvasGame.s.showChooseTeam (new CanvasGame.onChooseTeam(startClient));
 			}else{
-				balancedFluctuation = (redCount < blueCount)?"red":"blue";
-				startClient (balancedFluctuation);
+				smallerTeam = (redCount < blueCount)?"red":"blue";
+				startClient (smallerTeam);
 			}
 		}
 
-		#region Phonon Methods
+		#region Photon Methods
 		public virtual void OnConnectedToMaster(){
 			Debug.Log("OnConnectedToMaster() was called by PUN. Now this client is connected and could join a room.");
 		}
@@ -324,7 +324,7 @@ namespace Zalritor {
 
 				roomProps.Add ("createdByLevel", phpLogin.curLevel); 
 				if (uSky.uSkyTimeManager.s) {
-					roomProps.Add ("timeOfDay", (float)uSky.uSkyTimeManager.s.getTime ());
+					roomProps.Add ("timeOfDay", uSky.uSkyTimeManager.s.getTime ());
 				}
 				roomProps.Add ("flagCapturesDropBothFlags", g.flagCapturesDropBothFlags);
 
@@ -952,12 +952,12 @@ namespace Zalritor {
 						xpEarned *= 2;
 					}
 
-					int xpEarned1000x = Mathf.FloorToInt (xpEarned * Game.xpCoef);
+					int xpEarnedScaled = Mathf.FloorToInt (xpEarned * Game.xpCoef);
 
 					string flagsWon = ""+player.flagsWon;
 					string killsWon = ""+player.killsWon;
 					string goalsWon = ""+player.goalsWon;
-					string xpEarned_txt = "+" + xpEarned1000x;
+					string xpEarned_txt = "+" + xpEarnedScaled;
 
 					string totalXP = ""+curXP;
 					string levelTxt = ""+Game.calcLevel(curXP);
