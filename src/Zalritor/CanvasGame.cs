@@ -115,8 +115,8 @@ namespace Zalritor {
 			Game.setCursor(true);	
 		}
 		
-		public void showPanelTeamInfo(bool _bool) {
-			panelTeamInfo.SetActive(_bool);
+		public void showPanelTeamInfo(bool _show) {
+			panelTeamInfo.SetActive(_show);
 		}
 
 

@@ -1442,11 +1442,11 @@ namespace Zalritor {
             StartCoroutine(setGameState(GameState.Battle));
         }
 
-        public void showChildren(Transform t, bool _bool)
+        public void showChildren(Transform t, bool _show)
         {
             if (t && t.gameObject)
             {
-                showChildren(t.gameObject, _bool);
+                showChildren(t.gameObject, _show);
             }
         }
 
@@ -1455,7 +1455,7 @@ namespace Zalritor {
         /// grandchildren, two levels only. Every child and grandchild must have a Renderer, or
         /// GetComponent returns null and throws.
         /// </summary>
-        public void showChildren(GameObject obj, bool _bool)
+        public void showChildren(GameObject obj, bool _show)
         {
             if (obj == null)
             {
@@ -1463,19 +1463,19 @@ namespace Zalritor {
             }
             if (obj.GetComponent<Renderer>())
             {
-                obj.GetComponent<Renderer>().enabled = _bool;
+                obj.GetComponent<Renderer>().enabled = _show;
             }
             if (obj.GetComponent<Collider>())
             {
-                obj.GetComponent<Collider>().enabled = _bool;
+                obj.GetComponent<Collider>().enabled = _show;
             }
             for (int i = 0; i < obj.transform.childCount; i++)
             {
                 Transform letterObj = obj.transform.GetChild(i);
-                letterObj.GetComponent<Renderer>().enabled = _bool;
+                letterObj.GetComponent<Renderer>().enabled = _show;
                 for (int j = 0; j < letterObj.transform.childCount; j++)
                 {
-                    letterObj.transform.GetChild(j).GetComponent<Renderer>().enabled = _bool;
+                    letterObj.transform.GetChild(j).GetComponent<Renderer>().enabled = _show;
                 }
             }
 

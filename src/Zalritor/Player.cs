@@ -263,7 +263,7 @@ namespace Zalritor
                         _chosenEntityNum = GameData.s.settings.carPrefabs.Length;
                         print("OOPS! This player chose a car this version of the game does not yet have, so defaulting to: " + _chosenEntityNum);
                     }
-                    GameObject newPersonalCar = (GameObject)Instantiate(GameData.s.settings.carPrefabs[_chosenEntityNum - 1], tf.position, tf.rotation);
+                    GameObject newPersonalCar = Instantiate(GameData.s.settings.carPrefabs[_chosenEntityNum - 1], tf.position, tf.rotation);
                     curEntity = newPersonalCar.GetComponent<PlayerEntity>();
                 }
             }
@@ -619,15 +619,15 @@ namespace Zalritor
             if (isClient && !mgChat.s.isFocused && g.playerResetEnabled
                 && cCommitingSuicide == 0 && g.gameState != GameState.Countdown)
             {
-                bool hasChatOpenTemp = false;
+                bool resetKeyHeld = false;
                 //if keyboard down
                 if (Input.GetKey(KeyCode.X) || Input.GetKey(KeyCode.R))
                 {
-                    hasChatOpenTemp = true;
+                    resetKeyHeld = true;
                 }
 
                 //use a manual bool here because checking Game.s.hasChatOpen would always be true if submitted with ENTER
-                if (hasChatOpenTemp)
+                if (resetKeyHeld)
                 {
                     //check how long since the prev suicide (prevent spam)
                     float elapTimeSincePrevSuicide = Time.time - prevSuicideTime;
@@ -688,14 +688,7 @@ namespace Zalritor
             {
                 int intX = playerX.photonID;
                 int intY = playerY.photonID;
-                if (intY - intX == 0)
-                {
-                    int result = intY - intX;
-
-                    return result;
-                }
-                else
-                    return intY - intX;
+                return intY - intX;
             }
         }       
     }

@@ -680,11 +680,11 @@ namespace Zalritor
 			// with 25 percent damage gives 75. A share of 10 or less returns 0.
 			if (!pentityKiller.player.isClient)
 			{
-				int bt =  Mathf.FloorToInt(XPearned*pentityDead.player.dmgLocalPlayerCaused*0.01f);
+				int clientShare =  Mathf.FloorToInt(XPearned*pentityDead.player.dmgLocalPlayerCaused*0.01f);
 
-				if (bt>XPearned) bt=XPearned;
+				if (clientShare>XPearned) clientShare=XPearned;
 
-				XPearned=bt;
+				XPearned=clientShare;
 				if (XPearned<=10) return 0;
 			}
 
@@ -876,35 +876,35 @@ namespace Zalritor
 			}
 		}
 		
-		public void showChildren(GameObject obj, bool _bool)
+		public void showChildren(GameObject obj, bool _show)
 		{
 			if (obj==null) return;
-			showChildren(obj.transform,_bool);
+			showChildren(obj.transform,_show);
 		}
 		
 		/// <summary>
 		/// Renderers are toggled only down to three levels below obj. Deeper descendants keep their
 		/// current state.
 		/// </summary>
-		public void showChildren(Transform obj, bool _bool)
+		public void showChildren(Transform obj, bool _show)
 		{
 			if (obj==null) return;
 			
-				if (obj.GetComponent<Renderer>()) obj.GetComponent<Renderer>().enabled = _bool;
+				if (obj.GetComponent<Renderer>()) obj.GetComponent<Renderer>().enabled = _show;
 				
 				for (int i=0;i<obj.transform.childCount;i++)
 				{
 					
 					Transform tf = obj.transform.GetChild(i);
-					if (tf.GetComponent<Renderer>()) tf.GetComponent<Renderer>().enabled = _bool;
+					if (tf.GetComponent<Renderer>()) tf.GetComponent<Renderer>().enabled = _show;
 					for (int ii=0;ii<tf.transform.childCount;ii++)
 					{
 						Transform tf2 = tf.transform.GetChild(ii);
-						if (tf2.GetComponent<Renderer>()) tf2.GetComponent<Renderer>().enabled = _bool;
+						if (tf2.GetComponent<Renderer>()) tf2.GetComponent<Renderer>().enabled = _show;
 						for (int iii=0;iii<tf2.transform.childCount;iii++)
 						{
 							Transform tf3 = tf2.transform.GetChild(iii);
-							if (tf3.GetComponent<Renderer>()) tf3.GetComponent<Renderer>().enabled = _bool;
+							if (tf3.GetComponent<Renderer>()) tf3.GetComponent<Renderer>().enabled = _show;
 						}
 					}
 				}

@@ -126,7 +126,7 @@ namespace Zalritor {
 		}
 
 		void createGarageCar() {
-			garageCar = (GameObject)Instantiate(cars[curChosenNum-1],carpos.position, carpos.localRotation);
+			garageCar = Instantiate(cars[curChosenNum-1],carpos.position, carpos.localRotation);
 			if (garageCar.GetComponent<PlayerEntity>())
 				garageCar.GetComponent<PlayerEntity>().init();
 			setPos();

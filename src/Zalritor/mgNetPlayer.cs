@@ -13,7 +13,7 @@ namespace Zalritor
 		private Game g;
 
 		private static int soloFlagCaptures;
-		private float timeSinceLastFlagWon;
+		private float timeOfLastRPCflagWon;
 		private double prevTouchBallTime;
 		private double prevMasterTouchTime;
 
@@ -50,7 +50,7 @@ namespace Zalritor
 			PhotonNetwork.sendRate = 5;				  // # of times/sec data is sent over the network
 			PhotonNetwork.sendRateOnSerialize = 5;   // # of times/sec update messages are sent
 
-			player = GetComponent<Player>() as Player;
+			player = GetComponent<Player>();
 		}
 
 		private void OnPhotonInstantiate(PhotonMessageInfo info)
@@ -63,7 +63,7 @@ namespace Zalritor
 			print ("chosenCarNum="+(string)photonView.owner.CustomProperties["chosenCarNum"]);
 
 			int chosenCarNum = int.Parse((string)photonView.owner.CustomProperties["chosenCarNum"]);
-			bool chosenCarIsCustom = false;
+			bool isBot = false;
 
 			PhotonView iview = Extensions.GetPhotonView(gameObject);
 			
@@ -77,7 +77,7 @@ namespace Zalritor
 				BotManager.s.otherPlayerJoinedRoom();
 			}
 
-			player.init(photonView.isMine, photonView.viewID, photonView.owner.ID, chosenCarNum, chosenCarIsCustom);
+			player.init(photonView.isMine, photonView.viewID, photonView.owner.ID, chosenCarNum, isBot);
 
 			
 			if(g.gameManager==null)
@@ -340,7 +340,7 @@ namespace Zalritor
 			photonView.RPC("RPCflagWon", PhotonTargets.Others, g.client.photonID, msg);
 			
 			g.inform(msg, 5);
-			g.winningTeam = (string)g.client.teamName;
+			g.winningTeam = g.client.teamName;
 			g.flagCaptured(g.client.curEntity);
 
 			if(g.winningTeam == "red")
@@ -386,7 +386,7 @@ namespace Zalritor
 			
 			if(grabPlayer)
 			{
-				Flag flag = GameObject.Find("flag-"+grabPlayer.enemyTeamName).GetComponent<Flag>() as Flag;
+				Flag flag = GameObject.Find("flag-"+grabPlayer.enemyTeamName).GetComponent<Flag>();
 				
 				if(player.curEntity.flagAttached == flag)
 				{
@@ -404,14 +404,14 @@ namespace Zalritor
 
 		[PunRPC] private void RPCflagWon(int winningCarPhotonID, string msg){
 			
-			if(timeSinceLastFlagWon!=0)
+			if(timeOfLastRPCflagWon!=0)
 			{
-				if(Time.time - timeSinceLastFlagWon < 4){
+				if(Time.time - timeOfLastRPCflagWon < 4){
 					print ("This might be a CHEATER! (IGNORING)");
 					return;
 				}
 			}
-			timeSinceLastFlagWon = Time.time;
+			timeOfLastRPCflagWon = Time.time;
 			PlayerEntity winnerEnt = g.getPlayerWithPhotonID(winningCarPhotonID).curEntity;
 			
 			
@@ -423,7 +423,7 @@ namespace Zalritor
 			
 			
 			g.inform(msg, 5);
-			g.winningTeam = (string)winnerEnt.player.teamName;
+			g.winningTeam = winnerEnt.player.teamName;
 			g.flagCaptured(winnerEnt);
 			
 			if(g.hasClient && g.winningTeam==g.client.teamName)
@@ -445,7 +445,7 @@ namespace Zalritor
 				if(captureAssistXP >= 10){
 
 					g.client.addXPearned(captureAssistXP);
-					g.gameManager.informXPEarned((int)Mathf.FloorToInt(captureAssistXP * Game.xpCoef), "Flag");
+					g.gameManager.informXPEarned(Mathf.FloorToInt(captureAssistXP * Game.xpCoef), "Flag");
 				}
 			}
 			
@@ -461,8 +461,8 @@ namespace Zalritor
 		}
 
 		
-		[PunRPC] private void RPCrankWon(int rankWonCarName, double elapsedTime){
-			print ("MasterClient=> RPCrankWon: "+rankWonCarName+" ... elapsedTime:"+elapsedTime);
+		[PunRPC] private void RPCrankWon(int rankWonCarPhotonID, double elapsedTime){
+			print ("MasterClient=> RPCrankWon: "+rankWonCarPhotonID+" ... elapsedTime:"+elapsedTime);
 			
 			if(elapsedTime < g.elapsedTime){ //Happens if a player has a high ping
 				print ("WARNING! cheater? MasterClient=> RPCrankWon: time discrepancy="+(g.elapsedTime - elapsedTime));
@@ -473,16 +473,16 @@ namespace Zalritor
 			}
 			
 			if(g.gameManager.prevRankTime <= elapsedTime){
-				print ("RPCrankWon=> WARNING: prevRankTime<elapsedTime for this player! (ADJUSTING) "+rankWonCarName);
+				print ("RPCrankWon=> WARNING: prevRankTime<elapsedTime for this player! (ADJUSTING) "+rankWonCarPhotonID);
 				
 				elapsedTime = g.gameManager.prevRankTime - 0.1;
 			}
 
 			Game.rankCount++;
 			
-			photonView.RPC("RPCrankWonInform", PhotonTargets.All, rankWonCarName, Game.rankCount, elapsedTime);
+			photonView.RPC("RPCrankWonInform", PhotonTargets.All, rankWonCarPhotonID, Game.rankCount, elapsedTime);
 
-			print ("XXXX CALL:RPCrankWonInform: "+ rankWonCarName+":  Game.rankCount="+Game.rankCount+":"+elapsedTime);
+			print ("XXXX CALL:RPCrankWonInform: "+ rankWonCarPhotonID+":  Game.rankCount="+Game.rankCount+":"+elapsedTime);
 		}
 	
 		[PunRPC] private void RPCrankWonInform(int rankWonCarPhotonID, int rankNum, double elapsedTime){
@@ -778,15 +778,15 @@ namespace Zalritor
 		//===============================================
 			if(g.hasClient && killer.player.teamName == g.client.teamName)
 			{
-				int kedXP = killed.getXPEarnedForKill(killer);
-				if(kedXP > 0)
+				int killXP = killed.getXPEarnedForKill(killer);
+				if(killXP > 0)
 				{
-					g.client.addXPearned( kedXP );
+					g.client.addXPearned( killXP );
 					
 					string infoSrc = "Kill";
 					if(!killer.player.isClient)infoSrc = "Assist";
 					
-					g.gameManager.informXPEarned((int)Mathf.FloorToInt(kedXP * Game.xpCoef), infoSrc);
+					g.gameManager.informXPEarned(Mathf.FloorToInt(killXP * Game.xpCoef), infoSrc);
 				}
 
 				
@@ -853,7 +853,7 @@ namespace Zalritor
 				
 				g.client.addXPearned(goalWinBonus);
 				
-				g.gameManager.informXPEarned((int)Mathf.FloorToInt(goalWinBonus * Game.xpCoef), "Goal");
+				g.gameManager.informXPEarned(Mathf.FloorToInt(goalWinBonus * Game.xpCoef), "Goal");
 			}
 		}
 	
