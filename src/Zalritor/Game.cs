@@ -1337,17 +1337,17 @@ namespace Zalritor {
         }
 
         ///-----------------------------------------TIME-----------------------
-        public static string getClockTxt(float secs, bool showMillisecs = false)
+        public static string getClockTxt(float secs, bool showHundredths = false)
         {
             float timeF = secs;
-            int millisecins = 0;
-            if (showMillisecs)
+            int hundredths = 0;
+            if (showHundredths)
             {
-                // Despite the name, this holds hundredths of a second. 83.456 secs gives 8345 %
+                // This holds hundredths of a second. 83.456 secs gives 8345 %
                 // 100 = 45.
-                millisecins = Mathf.FloorToInt(timeF * 100f) % 100;
+                hundredths = Mathf.FloorToInt(timeF * 100f) % 100;
             }
-            // Seconds are floored before the split, so 83.9 reads as 01:23. With showMillisecs it
+            // Seconds are floored before the split, so 83.9 reads as 01:23. With showHundredths it
             // reads "01:23:90". Minutes are not capped at 59, so 6000 secs reads "100:00".
             int timeI = Mathf.FloorToInt(timeF);
             int minutes = timeI / 60;
@@ -1360,14 +1360,14 @@ namespace Zalritor {
             if (minTxt.Length < 2) minTxt = "0" + minTxt;
             if (secTxt.Length < 2) secTxt = "0" + secTxt;
 
-            if (!showMillisecs)
+            if (!showHundredths)
             {
                 return (minTxt + ":" + secTxt);
             }
-            string millisecTxt = "" + Mathf.FloorToInt(millisecins);
-            if (millisecTxt.Length < 2) millisecTxt = "0" + millisecTxt;
+            string hundredthsTxt = "" + Mathf.FloorToInt(hundredths);
+            if (hundredthsTxt.Length < 2) hundredthsTxt = "0" + hundredthsTxt;
 
-            return (minTxt + ":" + secTxt + ":" + millisecTxt);
+            return (minTxt + ":" + secTxt + ":" + hundredthsTxt);
         }
 
         public Player getPlayerWithPhotonID(int _photonID)
