@@ -82,7 +82,7 @@ public class mgCar : PlayerEntity {
 	
 	// Exploder:
 	GameObject exploderObj = null;
-	Vector3 exploderObjLocalPos;
+	Vector3 exploderObjOffset;
 	Exploder.ExploderObject exploder = null;
 	Quaternion exploderMeshOrientation;
 	Vector3 exploderOrigWorldScale = Vector3.one;
@@ -355,11 +355,11 @@ public class mgCar : PlayerEntity {
 			exploderMeshOrientation = exploderObj.transform.localRotation;
 			// Stored as a world-space offset at init and reapplied at deathPos without rotating
 			// it.
-			exploderObjLocalPos = exploderObj.transform.position - tf.position;
+			exploderObjOffset = exploderObj.transform.position - tf.position;
 		}
 		
 		// assign custom center of mass:
-		if((bool)rb && (bool)tf.Find("CenterOfMass")) {
+		if(rb && tf.Find("CenterOfMass")) {
 			// The scene marker overrides the rigidbody's computed centre of mass.
 			rb.centerOfMass = tf.Find("CenterOfMass").localPosition;
 		}
@@ -382,8 +382,8 @@ public class mgCar : PlayerEntity {
 		netcar = this.GetComponent<NetCar>();
 		
 		// assign the lights: (optional)
-		if((bool)tf.Find("Body")) {
-			if((bool)tf.Find("Body").Find("Lights") && (bool)tf.Find("Body").Find("Lights").Find("TailLightL")) {
+		if(tf.Find("Body")) {
+			if(tf.Find("Body").Find("Lights") && tf.Find("Body").Find("Lights").Find("TailLightL")) {
 				tailLightL = tf.Find("Body").Find("Lights").Find("TailLightL").GetComponent<Light>();
 				tailLightR = tf.Find("Body").Find("Lights").Find("TailLightR").GetComponent<Light>();
 			}
@@ -477,11 +477,11 @@ public class mgCar : PlayerEntity {
 		// load last-saved PlayerPrefs color choice
 		if(player.isClient || g.isInGarage) {
 			// 0 means no saved colour; saved values start at 1 and map to index value minus one.
-			int classNum = PlayerPrefs.GetInt(phpLogin.formLogin+"-carColor"+typeNum, 0);
-			if(classNum > 0) {
+			int colorNum = PlayerPrefs.GetInt(phpLogin.formLogin+"-carColor"+typeNum, 0);
+			if(colorNum > 0) {
 				// Since we just need the base colors (for now), just manually instantiate the MainMenu singleton only:
 				GameObject.FindObjectOfType(typeof(MainMenu));
-				MainMenu.carColorChoice = MainMenu.carColorChoices[classNum-1];
+				MainMenu.carColorChoice = MainMenu.carColorChoices[colorNum-1];
 				assignColor(MainMenu.carColorChoice);
 			}
 		}
@@ -522,7 +522,7 @@ public class mgCar : PlayerEntity {
 	public override void showDamageBlast(PlayerEntity fromEntity, Vector3 pos, int weaponNum=0) {
 		// Damage blast index 0 is for Blue shooters, 1 for all others.
 		int i = fromEntity.player.teamNameEnum == TeamName.Blue ? 0 : 1;
-		GameObject go = (GameObject)Instantiate(gun.weapons[weaponNum].projectilePrefab.GetComponent<mgProjectile>().damageBlasts[i]);
+		GameObject go = Instantiate(gun.weapons[weaponNum].projectilePrefab.GetComponent<mgProjectile>().damageBlasts[i]);
 		// 60% of the way from the hit point toward the car centre.
 		go.transform.position = Vector3.Lerp(pos, tf.position, 0.6f);
 		go.AddComponent<InheritVelocity>().init(rb.velocity, 0.99f);
@@ -568,7 +568,7 @@ public class mgCar : PlayerEntity {
 		// Explosion:
 		GameObject go=null;
 		if(fx_explode) {
-			go = (GameObject)Instantiate(fx_explode, deathPos, Quaternion.identity);
+			go = Instantiate(fx_explode, deathPos, Quaternion.identity);
 
 			if(deathCause == InjuryCause.Projectile && recentHitInfo != null && recentHitInfo.velocity != Vector3.zero) {
 				// Blast direction is the average of the hit and death velocities, scaled to 40%.
@@ -592,7 +592,7 @@ public class mgCar : PlayerEntity {
 				if(blastObj.tag == "BlastTire") 
 					pos = superWheels[i].transform.position + new Vector3(0,1,0);
 
-				GameObject go2 = (GameObject)Instantiate(blastObj, pos, Quaternion.identity);
+				GameObject go2 = Instantiate(blastObj, pos, Quaternion.identity);
 				if(blastObjRndForce != 0) {
 					go2.GetComponent<Rigidbody>().AddForce((go2.transform.position - base.transform.position).normalized * blastObjRndForce);
 					go2.GetComponent<Rigidbody>().AddForce(Random.onUnitSphere * blastObjRndForce);
@@ -622,7 +622,7 @@ public class mgCar : PlayerEntity {
 			
 			// It is unparented above, so the scale read at init is restored as local scale.
 			exploderObj.transform.localScale = exploderOrigWorldScale;
-			exploderObj.transform.position = deathPos + exploderObjLocalPos;
+			exploderObj.transform.position = deathPos + exploderObjOffset;
 			exploderObj.transform.rotation = deathRot;
 			exploderObj.transform.Rotate(exploderMeshOrientation.eulerAngles);
 			
@@ -778,7 +778,7 @@ public class mgCar : PlayerEntity {
 	/// </summary>
 	public void resetToTrack() {	// used by both players AND bots
 		print("resetToTrack()");
-		if((bool)rb) {
+		if(rb) {
 			rb.velocity = Vector3.zero;
 			rb.angularVelocity = Vector3.zero;
 		}
@@ -1338,23 +1338,23 @@ public class mgCar : PlayerEntity {
 						steer = Input.GetAxisRaw("Horizontal");
 					}
 
-					float spinThrottleTarg = 0f;
+					float throttleTarg = 0f;
 				    if(carType == CarType.Jet) {	// slower throttle change for jets
-					    spinThrottleTarg = Input.GetAxisRaw("Vertical");
-						if(spinThrottleTarg==0 && Input.GetKey(KeyCode.Z)) {
-							spinThrottleTarg = 1f;
+					    throttleTarg = Input.GetAxisRaw("Vertical");
+						if(throttleTarg==0 && Input.GetKey(KeyCode.Z)) {
+							throttleTarg = 1f;
 						}
 					    // Jet throttle integrates over time and stays within 0..1; cars take the
 					    // axis value directly.
-					    throttle += spinThrottleTarg*jetParams.jetThrottleRate*Time.deltaTime;
+					    throttle += throttleTarg*jetParams.jetThrottleRate*Time.deltaTime;
 						throttle = Mathf.Clamp01(throttle);
 				    }
 				    else {	// one hundred percent throttle for non-jets:
-						spinThrottleTarg = Input.GetAxisRaw("Vertical");
-						if(spinThrottleTarg==0 && Input.GetKey(KeyCode.Z)) {
-							spinThrottleTarg = 1f;
+						throttleTarg = Input.GetAxisRaw("Vertical");
+						if(throttleTarg==0 && Input.GetKey(KeyCode.Z)) {
+							throttleTarg = 1f;
 						}
-					    throttle = spinThrottleTarg;
+					    throttle = throttleTarg;
 				    }
 				
 					if(carType == CarType.Car || carType == CarType.Boat) {
@@ -1758,8 +1758,8 @@ public class mgCar : PlayerEntity {
 						mousePos = new Vector2(Screen.width/2f, Screen.height/2f);
 					}
 					// Clamped to the screen, then shifted so the centre is 0: range -0.5 to +0.5.
-					mousePercentX = Mathf.Clamp(mousePos.x, 0, (float)Screen.width) / Screen.width  - .5f;// range is -.5 to +.5
-					mousePercentY = Mathf.Clamp(mousePos.y, 0, (float)Screen.height) / Screen.height - .5f;// range is -.5 to +.5
+					mousePercentX = Mathf.Clamp(mousePos.x, 0, Screen.width) / Screen.width  - .5f;// range is -.5 to +.5
+					mousePercentY = Mathf.Clamp(mousePos.y, 0, Screen.height) / Screen.height - .5f;// range is -.5 to +.5
 					if(PauseMenu.isVisible && !CarCam.viewModeCockpit) {
 						// Position mouse upwards when in cockpit view to increase visibility of being outside the cockpit:
 						mousePercentY = .02f;
@@ -1860,7 +1860,7 @@ public class mgCar : PlayerEntity {
 						throttle = Mathf.Sign(throttle) * minSteerThrottle;	// can turn but we should still throttle a little to steer
 					}
 					// Steer torque scales with mass so heavier jets turn at the same rate.
-					float angulVel = steer * rb.mass * steerCoef;
+					float steerTorque = steer * rb.mass * steerCoef;
 					float jetRotSpeed = 1f;
 
 					// (May need to place underwater check here)
@@ -1873,7 +1873,7 @@ public class mgCar : PlayerEntity {
 						jetRotSpeed = 0.1f;
 					}
 
-					rb.AddRelativeTorque(0f, angulVel * jetRotSpeed, 0f);
+					rb.AddRelativeTorque(0f, steerTorque * jetRotSpeed, 0f);
 				}
 				else {	// trim while airborne
 					rb.AddRelativeTorque(0f, steer * rb.mass * steerCoef * 0.4f, 0f);
@@ -1999,7 +1999,7 @@ public class mgCar : PlayerEntity {
 			// Wake segments go down every 3.4 to 4.2 units, sitting 0.2 above the water surface.
 			if(Vector3.Distance(prevWakeSegPos, tf.position) > 3f+Random.Range(1f,3f)*0.4f) {
 				// Place down wake segment:
-				GameObject wakeSegGO = (GameObject)Instantiate(wakeSeg, tf.position, tf.rotation);
+				GameObject wakeSegGO = Instantiate(wakeSeg, tf.position, tf.rotation);
 				wakeSegGO.GetComponent<WakeSeg>().setParent(this);
 				wakeSegGO.transform.position = new Vector3(tf.position.x, g.water.transform.position.y+0.2f, tf.position.z);
 				wakeSegGO.transform.localEulerAngles = new Vector3(-90, tf.localEulerAngles.y, 0);
@@ -2026,10 +2026,10 @@ public class mgCar : PlayerEntity {
 		}
 		Vector3 relVel = tf.InverseTransformDirection(rb.velocity);
 		// Only forward motion produces lift. Reversing or sliding backwards gives 0.
-		float forwardThrottle = Mathf.Max(0f, relVel.z);
+		float forwardSpeed = Mathf.Max(0f, relVel.z);
 		// Calculate jet lift:
 		float aerodynamic = 0f;
-		if(forwardThrottle > 0) {
+		if(forwardSpeed > 0) {
 			aerodynamic = Vector3.Dot(base.transform.forward, rb.velocity.normalized);
 			// Squared alignment: flying 45 degrees off the nose gives 0.5, sideways gives 0.
 			aerodynamic *= aerodynamic;
@@ -2040,7 +2040,7 @@ public class mgCar : PlayerEntity {
 			}
 			// Velocity is pulled toward the nose direction by how well it already lines up.
 			// Vector3.Lerp clamps the factor to 0..1, so large speeds just snap fully.
-			rb.velocity = Vector3.Lerp(rb.velocity, base.transform.forward * forwardThrottle, aerodynamic * forwardThrottle * aerodynAmt * Time.deltaTime);
+			rb.velocity = Vector3.Lerp(rb.velocity, base.transform.forward * forwardSpeed, aerodynamic * forwardSpeed * aerodynAmt * Time.deltaTime);
 			
 		}
 		
@@ -2065,15 +2065,15 @@ public class mgCar : PlayerEntity {
 		
 		
 		//other drag
-		Vector3 dt2 = rb.velocity;
-		dt2.x *= airFrict;
+		Vector3 newVel = rb.velocity;
+		newVel.x *= airFrict;
 		
 		// Vertical drag applies only without gravity; otherwise y keeps its speed.
 		if(!rb.useGravity)	// hack for dealing with aircraft carrier and pickups
-			dt2.y *= airFrict;
+			newVel.y *= airFrict;
 				
-		dt2.z *= airFrict;
-		rb.velocity = dt2;
+		newVel.z *= airFrict;
+		rb.velocity = newVel;
 	}
 	
 }
