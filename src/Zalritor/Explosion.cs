@@ -81,8 +81,7 @@ namespace Zalritor
                             // A negative health delta, given only to non-local enemies. The local
                             // player is never damaged here. Defaults: -(1 * 0.3 * 0.00003) =
                             // -0.000009.
-                            float maxInjuryPerHit = -damageCoef * cForce * 0.00003f;
-                            pEntity.addHealth(maxInjuryPerHit, PlayerEntity.InjuryCause.None);
+                            pEntity.addHealth(-damageCoef * cForce * 0.00003f, PlayerEntity.InjuryCause.None);
                         }
                     }
 

@@ -36,7 +36,7 @@ namespace Zalritor
             for (int g = 0; g < gunPrefabs.Length; ++g)
             {
                 GunController gunPrefab = gunPrefabs[g];
-                guns[g] = Instantiate(gunPrefab) as GunController;
+                guns[g] = Instantiate(gunPrefab);
                 guns[g].transform.parent = gunsParent;
                 // Local pose is copied from the prefab after reparenting so each gun keeps its
                 // authored offset relative to the new holder.

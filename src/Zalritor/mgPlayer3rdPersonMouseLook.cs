@@ -45,7 +45,6 @@ namespace Zalritor
             if (Game.cursorIsDefault || Game.optionsMenuVisible || !entity.isAlive)
                 return;
 
-            Vector3 rot = transform.eulerAngles;
             mouseLook.LookRotation(transform, cam.transform);
         }
 

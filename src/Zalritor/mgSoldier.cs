@@ -302,10 +302,9 @@ namespace Zalritor
 
             
             //---- Make the character look lower if you are close to the ground
-            float r = Mathf.Clamp(camTF.position.y - tf.position.y,
+            character.bodyCol.height = Mathf.Clamp(camTF.position.y - tf.position.y,
                         character.capsuleColStartHeight*0.01f,
                         character.capsuleColStartHeight);
-            character.bodyCol.height = r;
             character.bodyCol.center = Vector3.up * character.bodyCol.height / 2f;
 
 
