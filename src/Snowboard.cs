@@ -72,8 +72,7 @@ public class Snowboard : MonoBehaviour {
 		rb.AddForce(tf.forward * forwardForce,ForceMode.Acceleration);
 
 		// Friction
-		Vector3 Velocity = rb.velocity;
-		Vector3 lV = tf.InverseTransformVector(Velocity);
+		Vector3 lV = tf.InverseTransformVector(rb.velocity);
 
 		// Each local axis is scaled once per physics step. A factor of 0.9 removes 10% of that
 		// axis's speed every step, and 1 keeps it.

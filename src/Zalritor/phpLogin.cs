@@ -569,7 +569,7 @@ namespace Zalritor
                 return true;
             }else{
                 print("No Values found for:" + loggedWithIP);
-                print("webdata=" + webdata.ToString());
+                print("webdata=" + webdata);
                 print("values.Length=" + values.Length);
                 return false;
             }
