@@ -44,8 +44,7 @@ namespace Play
 			{
 				GameObject arrow = B.Box(dir < 0 ? "ArrowLeft" : "ArrowRight", null, new Vector3(dir * 6, 1, 0), Vector3.one);
 				arrow.AddComponent<MeshRenderer>();
-				Component a = arrow.AddComponent(Type.GetType("Zalritor.btn_garage_Arrow2, Zalritor"));
-				a.Set("arrowDir", dir).Set("clickSnd", B.Clip("Click")).Set("btnTexture", B.Tex("Arrow")).Set("btnTextureOV", B.Tex("ArrowOver"));
+				arrow.AddComponent(Type.GetType("Zalritor.btn_garage_Arrow2, Zalritor")).Set("arrowDir", dir).Set("clickSnd", B.Clip("Click")).Set("btnTexture", B.Tex("Arrow")).Set("btnTextureOV", B.Tex("ArrowOver"));
 			}
 		}
 

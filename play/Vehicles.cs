@@ -22,7 +22,7 @@ namespace Play
 			j.jumpForce = 20;
 			jet.GetComponent<Rigidbody>().angularDrag = 2;
 			jet.AddComponent<JetParams>();
-			GameObject trail = B.Obj("Contrail", jet.transform, new Vector3(0, 0, -2.5f), typeof(TrailRenderer), typeof(Contrail));
+			B.Obj("Contrail", jet.transform, new Vector3(0, 0, -2.5f), typeof(TrailRenderer), typeof(Contrail));
 			foreach (SuperWheel w in jet.GetComponentsInChildren<SuperWheel>())
 				w.wheelCol.forwardFriction = new WheelFrictionCurve { stiffness = 0 };
 			return new[] { car, boat, jet };
