@@ -220,7 +220,7 @@ public static class PhotonNetwork
 		var saved = prefabViews.Select(v => (v.viewID, v.ownerId, v.instantiationData)).ToArray();
 		foreach (PhotonView v in prefabViews) { v.viewID = NewViewID(player); v.ownerId = player.ID; v.instantiationData = data; }
 		GameObject go;
-		try { go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation); }
+		try { go = UnityEngine.Object.Instantiate(prefab, position, rotation); }
 		finally
 		{
 			for (int i = 0; i < prefabViews.Length; i++)

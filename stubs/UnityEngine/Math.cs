@@ -279,9 +279,9 @@ namespace UnityEngine
 		public static float Cos(float f) => (float)Math.Cos(f);
 		public static float Tan(float f) => (float)Math.Tan(f);
 		public static float Floor(float f) => (float)Math.Floor(f);
-		/// <summary>Rounds halves to the even neighbour, as Math.Round does.</summary>
 		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+		/// <summary>Rounds halves to the even neighbour, as Math.Round does.</summary>
 		public static int RoundToInt(float f) => (int)Math.Round(f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float Repeat(float t, float len) => Clamp(t - Floor(t / len) * len, 0f, len);
